@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class LightFlicker : MonoBehaviour
+{
+    public Light flashlight;
+    public float minIntensity = 0.6f;
+    public float maxIntensity = 1.0f;
+    public float minFlickerSpeed = 0.6f;
+    public float maxFlickerSpeed = 1.0f;
+
+    void Update()
+    {
+        // Queues one toggle every frame, each after a random delay between minFlickerSpeed and
+        // maxFlickerSpeed seconds.
+        Invoke("Flicker", Random.Range(minFlickerSpeed, maxFlickerSpeed));
+    }
+
+    void Flicker()
+    {
+        // Exact comparison: any intensity other than maxIntensity switches to max.
+        if (flashlight.intensity == maxIntensity)
+        {
+            flashlight.intensity = minIntensity;
+        }
+        else
+        {
+            flashlight.intensity = maxIntensity;
+        }
+    }
+
+    public void StopFlicker()
+    {
+        // CancelInvoke drops the pending toggles, and disabling stops new ones being queued.
+        CancelInvoke();
+        this.enabled = false;
+    }
+}

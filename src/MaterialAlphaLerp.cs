@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class MaterialAlphaLerp : MonoBehaviour, ILerpReciever
+{
+    [SerializeField]
+    private float _StartValue;
+    [SerializeField]
+    private Renderer _MaterialsToAlphaLerp;
+
+    public void Start()
+    {
+        Color c = _MaterialsToAlphaLerp.material.color;
+        c.a = _StartValue;
+        _MaterialsToAlphaLerp.material.color = c;
+    }
+
+    /// <summary>
+    /// The start value is ignored here; input 0 gives alpha 0 and 1 gives alpha 1.
+    /// </summary>
+    public void HandleLerp(float inValue)
+    {
+        Color c = _MaterialsToAlphaLerp.material.color;
+        c.a = Mathf.Lerp(0f, 1f, inValue);
+        _MaterialsToAlphaLerp.material.color = c;
+    }
+}
