@@ -133,7 +133,7 @@ public class FinalDoorLock : SelectableInteractor
 			
 			Debug.Log("Local Rot is " + _LocalRot);
 		}
-		else if(inSwipeType == SwipeType.Horizontal)
+		else if(inSwipeType == SwipeType.HorizontalPositive)
 		{
 			float tempRot = _LocalRot - _PuzzleParent.LockRotationInterval;
 			

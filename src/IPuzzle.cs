@@ -1,0 +1,8 @@
+/// <summary>
+/// A puzzle saved by name through PersistentData.
+/// </summary>
+public interface IPuzzle
+{
+    PuzzleState GetCurrentState();
+    string GetName();
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A source of the pointing ray, such as the controller.
+/// </summary>
+public interface IRayGiver
+{
+    Ray GetRay();
+}
