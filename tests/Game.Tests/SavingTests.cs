@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SavingTests : GameTest
+    {
+        /// <summary>
+        /// Job 23: every progress item PersistentData holds is written to the save file and read back
+        /// by a new run.
+        /// </summary>
+        [Fact]
+        public void EveryProgressItemSurvivesANewRun()
+        {
+            GameObject go = new GameObject("Saved");
+            SelectableObject selectable = go.AddComponent<SelectableObject>();
+            Host.SetField(selectable, "_UniqueName", "JewelBox");
+            selectable.IsInSecondaryState = true;
+            MusicSliderPuzzle puzzle = go.AddComponent<MusicSliderPuzzle>();
+            Host.SetField(puzzle, "_UniqueName", "MusicSlider");
+            Host.SetField(puzzle, "_CurrentState", PuzzleState.Completed);
+            ObjectStatePrefabSpawner spawner = go.AddComponent<ObjectStatePrefabSpawner>();
+            spawner.UniqueName = "KeySpawner";
+
+            PersistentData data = PersistentData.Instance;
+            data.LastWaypointName = "BedroomWaypoint2";
+            data.InventoryPrefabs = new List<string> { "FlashlightInventoryItem", "RingInventoryItem" };
+            data.UpdateSelectableObjectStatus(new SelectableObject.SerializableSelectableObject(selectable));
+            data.UpdatePuzzle(puzzle);
+            data.AddToDontSpawnList(spawner);
+            data.StoryProgress = LinearStoryProgress.PostBathroomScare;
+            data.AddScaresSeen("BathroomScare");
+            data.SetFinalKeyUsed(1);
+            data.TransitionToHouseVOIndex = 2;
+            data.SetMosiacPiecesUsed("MosiacPiece1");
+            data.RugMoved = true;
+            data.ComingFromGame = true;
+            data.AddPicturePlaced("Picture1");
+
+            PersistentData read = new PersistentData();
+            Assert.Equal("BedroomWaypoint2", read.LastWaypointName);
+            Assert.Equal(new[] { "FlashlightInventoryItem", "RingInventoryItem" }, read.InventoryPrefabs);
+            SelectableObject.SerializableSelectableObject readObject = read.GetSelectableObjectData("JewelBox");
+            Assert.True(readObject.IsInSecondaryState);
+            Assert.Equal(SelectableObject.State.AtOrigin, readObject.State);
+            Assert.Equal(PuzzleState.Completed, read.GetPuzzleState(puzzle));
+            Assert.False(read.ShouldPrefabSpawnerSpawn(spawner));
+            Assert.Equal(LinearStoryProgress.PostBathroomScare, read.StoryProgress);
+            Assert.True(read.GetScareSeen("BathroomScare"));
+            Assert.Equal(new[] { false, true, false }, read.GetFinalKeysUsed());
+            Assert.Equal(2, read.TransitionToHouseVOIndex);
+            Assert.True(read.GetMosiacPieceEntered("MosiacPiece1"));
+            Assert.True(read.RugMoved);
+            Assert.True(read.ComingFromGame);
+            Assert.True(read.GetPicturePlaced("Picture1"));
+        }
+    }
+}
