@@ -55,6 +55,7 @@ namespace UnityEngine
         public static void Log(object inMessage) { Console.WriteLine(inMessage); }
         public static void LogWarning(object inMessage) { Console.WriteLine("Warning: " + inMessage); }
         public static void LogError(object inMessage) { Console.WriteLine("Error: " + inMessage); }
+        public static void LogException(Exception inException) { Console.WriteLine("Exception: " + inException); }
         public static void DrawLine(Vector3 inStart, Vector3 inEnd, Color inColor) { }
     }
 

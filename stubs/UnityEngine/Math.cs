@@ -152,7 +152,7 @@ namespace UnityEngine
                 double m11 = 1 - 2 * (qx * qx + qz * qz);
                 double ex = Math.Asin(Math.Max(-1, Math.Min(1, -m12)));
                 double ey, ez;
-                if (Math.Abs(m12) < 0.9999999)
+                if (Math.Abs(m12) < 0.999999)
                 {
                     ey = Math.Atan2(m02, m22);
                     ez = Math.Atan2(m10, m11);

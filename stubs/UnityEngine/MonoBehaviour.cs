@@ -100,9 +100,22 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>
+        /// Runs the routine to its next yield; an exception ends it and is logged, as in Unity.
+        /// </summary>
         internal void Step()
         {
-            if (!_Routine.MoveNext())
+            bool more;
+            try
+            {
+                more = _Routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                more = false;
+            }
+            if (!more)
             {
                 Done = true;
                 return;
