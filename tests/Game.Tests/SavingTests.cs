@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +56,48 @@ namespace Game.Tests
             Assert.True(read.RugMoved);
             Assert.True(read.ComingFromGame);
             Assert.True(read.GetPicturePlaced("Picture1"));
+        }
+
+        /// <summary>
+        /// Objects and puzzles are replaced by name, not added twice; repeated spawner, scare and
+        /// mosaic names are kept once; the inventory getter hands out a copy.
+        /// </summary>
+        [Fact]
+        public void UpdatesReplaceByNameAndRepeatsAreKeptOnce()
+        {
+            GameObject go = new GameObject("Saved");
+            SelectableObject selectable = go.AddComponent<SelectableObject>();
+            Host.SetField(selectable, "_UniqueName", "JewelBox");
+            MusicSliderPuzzle puzzle = go.AddComponent<MusicSliderPuzzle>();
+            Host.SetField(puzzle, "_UniqueName", "MusicSlider");
+            ObjectStatePrefabSpawner spawner = go.AddComponent<ObjectStatePrefabSpawner>();
+            spawner.UniqueName = "KeySpawner";
+
+            PersistentData data = PersistentData.Instance;
+            data.UpdateSelectableObjectStatus(new SelectableObject.SerializableSelectableObject(selectable));
+            selectable.IsInSecondaryState = true;
+            data.UpdateSelectableObjectStatus(new SelectableObject.SerializableSelectableObject(selectable));
+            Host.SetField(puzzle, "_CurrentState", PuzzleState.Started);
+            data.UpdatePuzzle(puzzle);
+            Host.SetField(puzzle, "_CurrentState", PuzzleState.Completed);
+            data.UpdatePuzzle(puzzle);
+            for (int i = 0; i < 2; i++)
+            {
+                data.AddToDontSpawnList(spawner);
+                data.AddScaresSeen("BathroomScare");
+                data.SetMosiacPiecesUsed("MosiacPiece1");
+            }
+            data.InventoryPrefabs.Add("NotSaved");
+
+            string file = File.ReadAllText(Path.Combine(Application.persistentDataPath, "User.ow"));
+            foreach (string name in new[] { "JewelBox", "MusicSlider", "KeySpawner", "BathroomScare", "MosiacPiece1" })
+            {
+                Assert.Single(Regex.Matches(file, name));
+            }
+            Assert.DoesNotContain("NotSaved", file);
+            Assert.True(new PersistentData().GetSelectableObjectData("JewelBox").IsInSecondaryState);
+            Assert.Equal(PuzzleState.Completed, new PersistentData().GetPuzzleState(puzzle));
+            Assert.Equal(PuzzleState.Unstarted, new PersistentData().GetPuzzleState(go.AddComponent<ClockHandsPuzzle>()));
         }
     }
 }
