@@ -40,18 +40,9 @@ namespace Game.Tests
                 ("_SwipeHint", _SwipeHint), ("_ClickHint", _ClickHint));
         }
 
-        /// <summary>
-        /// Holds the knob with the click and moves the cursor up by the given height, then lets go.
-        /// </summary>
         private void SlideKnob(float inHeight)
         {
-            Vector3 knob = _Knob.transform.position;
-            Aim(knob);
-            Host.Click(true);
-            Host.Frame(FrameTime);
-            Aim(knob + new Vector3(0, inHeight, 0));
-            Host.Click(false);
-            Host.Frame(FrameTime);
+            HoldAndMove(_Knob.transform.position, new Vector3(0, inHeight, 0));
         }
 
         [Fact]

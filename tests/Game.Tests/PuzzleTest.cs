@@ -52,6 +52,19 @@ namespace Game.Tests
             Run(1.05f);
         }
 
+        /// <summary>
+        /// Holds the click on a point and moves the cursor by the offset, then lets go.
+        /// </summary>
+        protected void HoldAndMove(Vector3 inFrom, Vector3 inOffset)
+        {
+            Aim(inFrom);
+            Host.Click(true);
+            Host.Frame(FrameTime);
+            Aim(inFrom + inOffset);
+            Host.Click(false);
+            Host.Frame(FrameTime);
+        }
+
         protected void Drag(float inDeltaY)
         {
             Host.Touch(new Vector2(0.5f, 0.5f));

@@ -46,18 +46,9 @@ namespace Game.Tests
                 ("_LockAnimation", _Lock), ("_WinnerPieceParent", _WinnerParent));
         }
 
-        /// <summary>
-        /// Holds the winner piece with the click and moves the cursor by the given offset.
-        /// </summary>
         private void DragWinner(Vector3 inOffset)
         {
-            Vector3 piece = _Winner.transform.position;
-            Aim(piece);
-            Host.Click(true);
-            Host.Frame(FrameTime);
-            Aim(piece + inOffset);
-            Host.Click(false);
-            Host.Frame(FrameTime);
+            HoldAndMove(_Winner.transform.position, inOffset);
         }
 
         [Fact]
