@@ -89,6 +89,7 @@ namespace Game.Tests
             Assert.True(_ArmoirePiece.activeSelf);
             Assert.True(_DoorOpen.isPlaying);
             TakeIntoUse();
+            Host.SetField(_Slider, "_CurrentState", PuzzleState.Completed);
             PressAppButton();
             Assert.Null(_Room.clip);
         }
