@@ -15,7 +15,6 @@ public static class GvrController
     public static GvrConnectionState State { get; internal set; } = GvrConnectionState.Connected;
     public static Quaternion Orientation { get; internal set; } = Quaternion.identity;
     public static bool IsTouching { get; internal set; }
-    public static bool TouchDown { get; internal set; }
     public static bool TouchUp { get; internal set; }
     public static Vector2 TouchPos { get; internal set; }
     public static bool ClickButton { get; internal set; }
@@ -26,7 +25,6 @@ public static class GvrController
 
     internal static void EndFrame()
     {
-        TouchDown = false;
         TouchUp = false;
         ClickButtonDown = false;
         ClickButtonUp = false;

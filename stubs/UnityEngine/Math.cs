@@ -72,7 +72,6 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 inA, Vector3 inB) { return new Vector3(inA.x * inB.x, inA.y * inB.y, inA.z * inB.z); }
         public static float Dot(Vector3 inA, Vector3 inB) { return inA.x * inB.x + inA.y * inB.y + inA.z * inB.z; }
         public static Vector3 Cross(Vector3 inA, Vector3 inB) { return new Vector3(inA.y * inB.z - inA.z * inB.y, inA.z * inB.x - inA.x * inB.z, inA.x * inB.y - inA.y * inB.x); }
-        public static float Distance(Vector3 inA, Vector3 inB) { return (inA - inB).magnitude; }
 
         public static Vector3 operator +(Vector3 inA, Vector3 inB) { return new Vector3(inA.x + inB.x, inA.y + inB.y, inA.z + inB.z); }
         public static Vector3 operator -(Vector3 inA, Vector3 inB) { return new Vector3(inA.x - inB.x, inA.y - inB.y, inA.z - inB.z); }

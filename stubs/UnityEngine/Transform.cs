@@ -54,11 +54,6 @@ namespace UnityEngine
             get { return _Parent == null ? this : _Parent.root; }
         }
 
-        public int childCount
-        {
-            get { return Children.Count; }
-        }
-
         public Transform GetChild(int inIndex)
         {
             return Children[inIndex];
@@ -91,31 +86,9 @@ namespace UnityEngine
             get { return _Parent == null ? localScale : Vector3.Scale(_Parent.lossyScale, localScale); }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
-
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
         }
 
         public Vector3 TransformPoint(Vector3 inPoint)
@@ -129,11 +102,6 @@ namespace UnityEngine
             Vector3 inParent = _Parent == null ? inPoint : _Parent.InverseTransformPoint(inPoint);
             Vector3 local = Quaternion.Inverse(localRotation) * (inParent - localPosition);
             return new Vector3(local.x / localScale.x, local.y / localScale.y, local.z / localScale.z);
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 inDirection)
-        {
-            return Quaternion.Inverse(rotation) * inDirection;
         }
 
         public void Rotate(Vector3 inEulers)

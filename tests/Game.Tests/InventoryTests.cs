@@ -85,7 +85,7 @@ namespace Game.Tests
             Host.Touch(new Vector2(0.6f, 0.5f));
             Host.Frame(FrameTime);
             Host.ReleaseTouch();
-            Assert.InRange(key.parent.eulerAngles.y, 32f, 33f);
+            Assert.InRange(key.parent.rotation.eulerAngles.y, 32f, 33f);
             Assert.True(key.position.x > spawnPoint.position.x + 0.1f);
 
             Host.AppButton();
