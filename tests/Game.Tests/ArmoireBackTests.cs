@@ -128,7 +128,7 @@ namespace Game.Tests
             RunUntil(() => _FinalKey.activeSelf, 3f);
             Assert.True(PersistentData.Instance.GetScareSeen("DeadBodyGhostScare"));
 
-            _Camera.transform.rotation = Quaternion.LookRotation(GhostPlace - _Camera.transform.position);
+            LookTowards(GhostPlace);
             AimAndClick(new Vector3(-1.5f, EyeHeight, 2));
             Run(1.1f);
             Click();

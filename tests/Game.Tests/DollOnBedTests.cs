@@ -42,12 +42,6 @@ namespace Game.Tests
             lamp.AddComponent<MeshRenderer>().material = Host.Asset<Material>("Lamp");
         }
 
-        private void LookAt(Vector3 inPlace)
-        {
-            _Camera.transform.rotation = Quaternion.LookRotation(inPlace - _Camera.transform.position);
-            Host.Frame(FrameTime);
-        }
-
         [Fact]
         public void LeavingTheFinishedBoxStartsTheScareThatEndsWithTheSister()
         {
@@ -60,7 +54,7 @@ namespace Game.Tests
             Run(2.5f);
             Assert.False(_DoorOpen.isPlaying);
 
-            LookAt(DoorPlace);
+            LookTowards(DoorPlace);
             Assert.True(_Player.BlockRayCast);
             Run(4f);
             Assert.Equal("Knock", _Room.clip.name);
@@ -69,10 +63,10 @@ namespace Game.Tests
             Assert.False(_Flashlight.On);
             Assert.Equal("DoorOpen", _Room.clip.name);
 
-            LookAt(DollPlace);
+            LookTowards(DollPlace);
             Run(6f);
             Assert.False(_Sister.activeSelf);
-            LookAt(DoorPlace);
+            LookTowards(DoorPlace);
             Assert.True(_Sister.activeSelf);
             Assert.True(_ArmoirePiece.activeSelf);
             Assert.True(_Flashlight.On);

@@ -125,7 +125,7 @@ namespace Game.Tests
             Assert.True(_Doll.activeSelf);
             Assert.Same(_Foyer, _Player.CurrentWaypoint);
 
-            _Camera.transform.rotation = Quaternion.LookRotation(DollPlace - _Camera.transform.position);
+            LookTowards(DollPlace);
             RunUntil(() => _Scream.isPlaying, 10f);
             Assert.Equal("House", ActiveScene);
             RunUntil(() => ActiveScene == "Credits", 3f);

@@ -94,6 +94,15 @@ namespace Game.Tests
             Host.Frame(FrameTime);
         }
 
+        /// <summary>
+        /// Turns the player's head, the camera, toward a point and lets a frame pass.
+        /// </summary>
+        protected void LookTowards(Vector3 inPlace)
+        {
+            _Camera.transform.rotation = Quaternion.LookRotation(inPlace - _Camera.transform.position);
+            Host.Frame(FrameTime);
+        }
+
         protected void AimAndClick(Vector3 inTarget)
         {
             Aim(inTarget);
