@@ -114,5 +114,35 @@ namespace Game.Tests
             Assert.Equal("DripAfter", shower.clip.name);
             Assert.True(scare == null);
         }
+
+        /// <summary>
+        /// The curtain steps through its frames while looked at and is back on its first frame when
+        /// the player looks away.
+        /// </summary>
+        [Fact]
+        public void ShowerCurtainAnimatesWhileLookedAt()
+        {
+            ShowerCurtainAnimation curtain = null;
+            Texture[] frames = new Texture[8];
+            for (int i = 0; i < frames.Length; i++)
+            {
+                frames[i] = Host.Asset<Texture>("Curtain" + i);
+            }
+            Load("Bathroom", () =>
+            {
+                GameObject go = Make("Curtain");
+                go.AddComponent<MeshRenderer>().material = Host.Asset<Material>("Curtain");
+                curtain = Add<ShowerCurtainAnimation>(go, ("showerAr", frames));
+            });
+            Material material = curtain.GetComponent<Renderer>().material;
+            Host.Frame(FrameTime);
+            Assert.Same(frames[0], material.mainTexture);
+            curtain.lookingAtShower = true;
+            Run(0.3f);
+            Assert.NotSame(frames[0], material.mainTexture);
+            curtain.lookingAtShower = false;
+            Host.Frame(FrameTime);
+            Assert.Same(frames[0], material.mainTexture);
+        }
     }
 }

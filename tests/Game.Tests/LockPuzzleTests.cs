@@ -147,5 +147,32 @@ namespace Game.Tests
             Assert.Equal(20f, _Hands[0].LocalRotation);
             Assert.Equal(0f, _Hands[1].LocalRotation);
         }
+
+        /// <summary>
+        /// The clock plays its transition when enabled, then ticks in a loop until disabled.
+        /// </summary>
+        [Fact]
+        public void ClockTicksAfterItsTransition()
+        {
+            ClockStateMachine clock = null;
+            AudioSource audio = null;
+            Load("House", () =>
+            {
+                audio = Source("ClockAudio");
+                clock = Add<ClockStateMachine>(Make("ClockMachine"), ("_ClockMachineAudioSource", audio), ("_ShadowTransition", Clip("ShadowTransition", 1f)),
+                    ("_TickTockSound", Clip("TickTock", 1f)));
+                clock.clockAnim = Make("ClockModel").AddComponent<Animator>();
+                clock.glowClockAnim = Make("ClockGlow").AddComponent<Animator>();
+            });
+            Host.Frame(FrameTime);
+            clock.EnableClock();
+            Assert.True(clock.clockAnim.GetBool("Activate"));
+            Assert.Equal("ShadowTransition", audio.clip.name);
+            Run(1.1f);
+            Assert.Equal("TickTock", audio.clip.name);
+            Assert.True(audio.loop);
+            clock.DisableClock();
+            Assert.False(clock.glowClockAnim.GetBool("Activate"));
+        }
     }
 }
