@@ -69,7 +69,7 @@ namespace UnityEngine
         {
             Owner = inOwner;
             _Routine = inRoutine;
-            StartedFrame = Host.CurrentFrame;
+            StartedFrame = Runtime.Frame;
         }
 
         /// <summary>

@@ -110,6 +110,7 @@ namespace UnityEngine
         public static readonly List<AsyncOperation> SceneLoads = new List<AsyncOperation>();
         public static int Loading;
         public static double Time;
+        public static int Frame;
         public static string ActiveScene = string.Empty;
 
         private static readonly Dictionary<(Type, string), MethodInfo> _Messages = new Dictionary<(Type, string), MethodInfo>();

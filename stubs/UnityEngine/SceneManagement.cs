@@ -36,7 +36,7 @@ namespace UnityEngine.SceneManagement
         /// </summary>
         public static void LoadScene(string inSceneName)
         {
-            AsyncOperation load = LoadSceneAsync(inSceneName);
+            LoadSceneAsync(inSceneName);
             if (!Host.InFrame)
             {
                 Runtime.FinishSceneLoads();

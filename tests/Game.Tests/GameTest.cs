@@ -22,10 +22,18 @@ namespace Game.Tests
             Host.Reset();
             foreach (Type type in new[] { typeof(GameInstance), typeof(PersistentData), typeof(Inventory), typeof(LocalizationManager), typeof(ChangeFont) })
             {
-                type.GetField("_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+                ClearInstance(type);
             }
             typeof(ScreenFadeManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>
+        /// Drops a game singleton, so its next use makes a new one.
+        /// </summary>
+        protected static void ClearInstance(Type inType)
+        {
+            inType.GetField("_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         public void Dispose()

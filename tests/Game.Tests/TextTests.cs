@@ -30,7 +30,7 @@ namespace Game.Tests
                 {
                     File.WriteAllText(ResourceFile(inFile), inText);
                 }
-                typeof(LocalizationManager).GetField("_Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+                ClearInstance(typeof(LocalizationManager));
                 return LocalizationManager.Instance.Get(inKey);
             }
             finally
