@@ -59,6 +59,8 @@ public class ArmoireBackDoorPuzzle : MonoBehaviour, IPuzzle
         if (_SelectableObjectParent.UniqueName == inSelectableObjectName)
         {
             GameInstance.Instance.HandleObjectTransitionToOrigin -= WinningTransitionComplete;
+            // Saved only now, so a restart before the door opens finds the puzzle Started.
+            PersistentData.Instance.UpdatePuzzle(this);
             PerformCompleteActions();
             if (OnWinningTransitionComplete != null)
             {
@@ -97,7 +99,6 @@ public class ArmoireBackDoorPuzzle : MonoBehaviour, IPuzzle
         }
 
         _CurrentState = PuzzleState.Completed;
-        PersistentData.Instance.UpdatePuzzle(this);
     }
 
     /// <summary>

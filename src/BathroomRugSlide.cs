@@ -82,9 +82,9 @@ public class BathroomRugSlide : MonoBehaviour, ISelectable
 		_AudioSource.Play();
 		while (elapsedTime < _SlideTime) 
 		{
-			// Ease-out curve: sin(t·π/2) runs 0 to 1 as t runs 0 to 1 s, so with the default 1 s
-			// slide, t = 0.5 gives about 0.71.
-			float param = Mathf.Sin(elapsedTime * Mathf.PI * 0.5f);
+			// Ease-out curve: sin(t·π/2) runs 0 to 1 as t runs 0 to 1 over the slide time, so
+			// halfway gives about 0.71.
+			float param = Mathf.Sin(elapsedTime / _SlideTime * Mathf.PI * 0.5f);
 			this.transform.position = Vector3.Lerp(_StartLocation.position, _EndLocation.position, param);
 			elapsedTime += Time.deltaTime;
 			yield return new WaitForEndOfFrame();

@@ -75,6 +75,7 @@ public class ClockHandsPuzzle : MonoBehaviour, IPuzzle
 	void HandlePuzzleState()
 	{
 		PuzzleState completed = PersistentData.Instance.GetPuzzleState(this);
+		_CurrentState = completed;
 		if(completed == PuzzleState.Completed)
 		{
 			foreach (Collider item in _PostWinCollidersToDisable)

@@ -93,7 +93,7 @@ public class FootPrints : MonoBehaviour
     public void FootPrintsFadeOut()
     {
         Color c = new Color(ren.material.color.r, ren.material.color.g, ren.material.color.b, a);
-        a = Mathf.Lerp(a, minAlpha, fadeInSpeed * Time.deltaTime);
+        a = Mathf.Lerp(a, minAlpha, fadeOutSpeed * Time.deltaTime);
         ren.material.color = c;
 
         float fade = ren.material.GetFloat("_SliceAmount");

@@ -52,9 +52,6 @@ public class LogoIntroManager : MonoBehaviour {
         }
         else if (fadein)
         {
-            // Timer advances twice per frame in this phase, so the 5 and 12 second marks arrive in
-            // roughly half that real time.
-            timer += Time.deltaTime;
             if(timer > 5 && !dollGiggle)
             {
                 giggle.Play();

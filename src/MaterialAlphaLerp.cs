@@ -15,12 +15,12 @@ public class MaterialAlphaLerp : MonoBehaviour, ILerpReciever
     }
 
     /// <summary>
-    /// The start value is ignored here; input 0 gives alpha 0 and 1 gives alpha 1.
+    /// Input 0 gives the start value and 1 gives alpha 1.
     /// </summary>
     public void HandleLerp(float inValue)
     {
         Color c = _MaterialsToAlphaLerp.material.color;
-        c.a = Mathf.Lerp(0f, 1f, inValue);
+        c.a = Mathf.Lerp(_StartValue, 1f, inValue);
         _MaterialsToAlphaLerp.material.color = c;
     }
 }

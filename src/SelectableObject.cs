@@ -491,8 +491,7 @@ public class SelectableObject : MonoBehaviour, ISelectable
                     if (t >= 1.0f)
                     {
                         t = 1.0f;
-                        // This reads the quaternion's y component, not the euler yaw.
-                        _LocalRot = transform.localRotation.y;
+                        _LocalRot = transform.localRotation.eulerAngles.y;
                         _State = IsInSecondaryState ? State.InSecondaryUse : State.InUse;
 
                         if (IsInSecondaryState)

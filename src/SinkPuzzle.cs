@@ -43,6 +43,7 @@ public class SinkPuzzle : MonoBehaviour, IPuzzle, ISelectable
 					// The handle is spawned before the state is saved as Started, so a reload with
 					// Started or Completed spawns it again from Start.
 					SpawnHandle();
+					Inventory.Instance.HandleObjectUsed(_SinkHandlePrefabName);
 					_CurrentState = PuzzleState.Started;
 					PersistentData.Instance.UpdatePuzzle(this);
 					_SubtitleObject.gameObject.SetActive(true);
@@ -51,14 +52,13 @@ public class SinkPuzzle : MonoBehaviour, IPuzzle, ISelectable
 			}
 			else if(_CurrentState == PuzzleState.Started)
 			{
-				// The Completed state is never passed to PersistentData here, so the saved state
-				// stays Started until another UpdatePuzzle call.
 				DoSinkVisuals();
 				_WaterRunningAudioSource.Play();
 				_SinkHandleAudioSource.Play();
 				_SubtitleObject.gameObject.SetActive(true);
 				GameInstance.Instance.Subtitles.TryShowCustomSubtitleObject("SinkTurnedOn", 3, _SubtitleObject);
 				_CurrentState = PuzzleState.Completed;
+				PersistentData.Instance.UpdatePuzzle(this);
 			}
 		}
 	}

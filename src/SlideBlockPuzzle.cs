@@ -159,16 +159,12 @@ public class SlideBlockPuzzle : MonoBehaviour, IPuzzle {
 		_BoardState[Utils.ConvertXYTo1DIndex(inPuzzlePos.X, inPuzzlePos.Y, _BoardWidth)] = inValue;
 	}
 	
-	/// <summary>
-	/// Only the flat index is checked, so an X past the right edge wraps onto the next row instead
-	/// of being rejected.
-	/// </summary>
 	private bool IsPuzzlePosInRange(PuzzlePos inPuzzlePos)
 	{
 		int index = Utils.ConvertXYTo1DIndex(inPuzzlePos.X, inPuzzlePos.Y, _BoardWidth);
 		
 		//making sure its not <0 or > size of list
-		if(index >= 0 && index < _BoardState.Count)
+		if(index >= 0 && index < _BoardState.Count && inPuzzlePos.X >= 0 && inPuzzlePos.X < _BoardWidth)
 		{
 			return true;
 		}

@@ -21,8 +21,6 @@ public class SubtitleManager : MonoBehaviour
 			{
 				// Cancels the pending StartFadeout so it cannot hide the new subtitle.
 				CancelInvoke();
-				// Stopping by name only affects coroutines started by name; this one was started
-				// from an IEnumerator.
 				StopCoroutine("FadeInSubtitle");
 				
 				ImmediateFadeOut();
@@ -68,7 +66,7 @@ public class SubtitleManager : MonoBehaviour
 		// -1 dilation hides the text until the fade in reveals it.
 		_SubtitleText.renderer.material.SetFloat("_FaceDilate", -1f);
 		
-		StartCoroutine(FadeInSubtitle(inTimeToDisplay));
+		StartCoroutine("FadeInSubtitle", inTimeToDisplay);
 		return true;
 	}
 	
@@ -104,7 +102,7 @@ public class SubtitleManager : MonoBehaviour
 		_SubtitleText.SetText(LocalizationManager.Instance.Get(inKey));
 		_SubtitleText.renderer.material.SetFloat("_FaceDilate", -1f);
 		
-		StartCoroutine(FadeInSubtitle(inTimeToDisplay));
+		StartCoroutine("FadeInSubtitle", inTimeToDisplay);
 		return true;
 	}
 	

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: MonoBehaviour with coroutines and Invoke, and the yield instructions.
 using System;
 using System.Collections;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -8,18 +9,37 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator inRoutine)
         {
-            Coroutine coroutine = new Coroutine(this, inRoutine);
-            Runtime.Coroutines.Add(coroutine);
-            coroutine.Step();
-            return coroutine;
+            return Begin(new Coroutine(this, inRoutine));
         }
 
         /// <summary>
-        /// As in Unity, only a coroutine started by its method's name stops by name; these scripts
-        /// start theirs from an IEnumerator, so nothing stops here.
+        /// Starts this behaviour's coroutine method by name, so StopCoroutine can stop it by that name.
+        /// </summary>
+        public Coroutine StartCoroutine(string inMethodName, object inValue)
+        {
+            MethodInfo method = GetType().GetMethod(inMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return Begin(new Coroutine(this, (IEnumerator)method.Invoke(this, new[] { inValue }), inMethodName));
+        }
+
+        private static Coroutine Begin(Coroutine inCoroutine)
+        {
+            Runtime.Coroutines.Add(inCoroutine);
+            inCoroutine.Step();
+            return inCoroutine;
+        }
+
+        /// <summary>
+        /// As in Unity, only the coroutines started by this method name stop.
         /// </summary>
         public void StopCoroutine(string inMethodName)
         {
+            foreach (Coroutine coroutine in Runtime.Coroutines)
+            {
+                if (ReferenceEquals(coroutine.Owner, this) && coroutine.MethodName == inMethodName)
+                {
+                    coroutine.Done = true;
+                }
+            }
         }
 
         public void Invoke(string inMethodName, float inDelay)
@@ -64,11 +84,13 @@ namespace UnityEngine
         private object _Waiting;
         internal bool Done;
         internal readonly int StartedFrame;
+        internal readonly string MethodName;
 
-        internal Coroutine(MonoBehaviour inOwner, IEnumerator inRoutine)
+        internal Coroutine(MonoBehaviour inOwner, IEnumerator inRoutine, string inMethodName = null)
         {
             Owner = inOwner;
             _Routine = inRoutine;
+            MethodName = inMethodName;
             StartedFrame = Runtime.Frame;
         }
 

@@ -118,9 +118,10 @@ namespace Game.Tests
             TurnWheel(_Wheels[0]);
             Assert.Equal(PuzzleState.Started, _Puzzle.GetCurrentState());
             TurnWheel(_Wheels[2]);
-            Assert.Equal(PuzzleState.Completed, new PersistentData().GetPuzzleState(_Puzzle));
+            Assert.Equal(PuzzleState.Started, new PersistentData().GetPuzzleState(_Puzzle));
             Run(1.1f);
             Assert.True(_BackDoor.isPlaying);
+            Assert.Equal(PuzzleState.Completed, new PersistentData().GetPuzzleState(_Puzzle));
 
             RunUntil(() => _Crying.isPlaying, 6f);
             RunUntil(() => _GhostPos1.activeSelf, 3f);

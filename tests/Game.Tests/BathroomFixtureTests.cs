@@ -77,6 +77,7 @@ namespace Game.Tests
             Inventory.Instance.AddToInventory("SinkHandleInventoryItem");
             Click();
             Assert.NotNull(GameObject.Find("SinkHandle(Clone)"));
+            Assert.False(Inventory.Instance.HasPrefab("SinkHandleInventoryItem"));
             Assert.Equal(PuzzleState.Started, new PersistentData().GetPuzzleState(_Sink));
             Assert.Equal("The handle fits onto the tap.", _SinkLine.text);
 
@@ -90,7 +91,8 @@ namespace Game.Tests
             Load("House", BuildBathroom);
             Host.Frame(FrameTime);
             Assert.NotNull(GameObject.Find("SinkHandle(Clone)"));
-            Assert.False(_Water.isPlaying);
+            Assert.Equal(PuzzleState.Completed, _Sink.GetCurrentState());
+            Assert.True(_Water.isPlaying);
         }
 
         [Fact]

@@ -65,7 +65,7 @@ namespace Game.Tests
             Run(0.5f);
             Assert.True(_Ghost.color.a > 0f);
 
-            _Camera.transform.rotation = Quaternion.LookRotation(GirlPlace - new Vector3(1.39f, EyeHeight, 2.78f));
+            Host.HeadRotation = Quaternion.LookRotation(GirlPlace - new Vector3(1.39f, EyeHeight, 2.78f));
             WalkTo(_Shower);
             RunUntil(() => PersistentData.Instance.StoryProgress == LinearStoryProgress.PostBathroomScare, 5f);
             Assert.Equal(1, _Ghost.GetComponent<Animator>().GetInteger("StateInt"));

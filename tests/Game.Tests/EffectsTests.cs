@@ -100,7 +100,7 @@ namespace Game.Tests
                 GameObject go = Make("FootPrints");
                 Painted(go);
                 glow = Make("FootPrintParticleStuff", Vector3.zero, go.transform);
-                prints = Add<FootPrints>(go, ("maxAlpha", 0.8f), ("minSlice", 0.2f), ("maxSlice", 1f), ("fadeInSpeed", 2f), ("SliceSpeed", 2f), ("minBurn", 0.3f), ("maxBurn", 0.5f), ("IdleSpeed", 0.5f));
+                prints = Add<FootPrints>(go, ("maxAlpha", 0.8f), ("minSlice", 0.2f), ("maxSlice", 1f), ("fadeInSpeed", 2f), ("fadeOutSpeed", 0.5f), ("SliceSpeed", 2f), ("minBurn", 0.3f), ("maxBurn", 0.5f), ("IdleSpeed", 0.5f));
                 prints.GetComponent<Renderer>().material.SetFloat("_SliceAmount", 1f);
             });
             Material material = prints.GetComponent<Renderer>().material;
@@ -120,7 +120,7 @@ namespace Game.Tests
 
             prints.state = 2;
             Run(2f);
-            Assert.True(material.color.a < 0.2f);
+            Assert.InRange(material.color.a, 0.2f, 0.4f);
             Assert.True(material.GetFloat("_SliceAmount") > 0.8f);
         }
 

@@ -95,11 +95,11 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Turns the player's head, the camera, toward a point and lets a frame pass.
+        /// Turns the player's tracked head toward a point and lets a frame pass; the frame turns the camera.
         /// </summary>
         protected void LookTowards(Vector3 inPlace)
         {
-            _Camera.transform.rotation = Quaternion.LookRotation(inPlace - _Camera.transform.position);
+            Host.HeadRotation = Quaternion.Inverse(_Camera.transform.parent.rotation) * Quaternion.LookRotation(inPlace - _Camera.transform.position);
             Host.Frame(FrameTime);
         }
 

@@ -23,8 +23,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A small box at its home beside waypoint A, with a lid inspector at its centre and a glow
-        /// that fades in with the move.
+        /// A small box at its home beside waypoint A, turned 15 degrees, with a lid inspector at its
+        /// centre and a glow that fades in with the move from its start value.
         /// </summary>
         private void BuildHouse()
         {
@@ -32,6 +32,7 @@ namespace Game.Tests
             BuildPlayer(_A, _A);
             GameObject box = Make("JewelBox", BoxHome);
             box.transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
+            box.transform.rotation = Quaternion.Euler(0, 15, 0);
             Collider boxCollider = box.AddComponent<BoxCollider>();
             GameObject lid = Make("Lid", BoxHome, box.transform);
             lid.transform.localScale = Vector3.one;
@@ -39,7 +40,7 @@ namespace Game.Tests
             GameObject glow = Make("Glow");
             _Glow = glow.AddComponent<MeshRenderer>();
             _Glow.material = Host.Asset<Material>("Glow");
-            Add<MaterialAlphaLerp>(glow, ("_MaterialsToAlphaLerp", _Glow));
+            Add<MaterialAlphaLerp>(glow, ("_MaterialsToAlphaLerp", _Glow), ("_StartValue", 0.2f));
             _Box = Add<SelectableObject>(box, ("_UniqueName", "JewelBox"), ("_AssociatedWaypoint", _A), ("_OriginalLocation", Make("JewelBoxHome", BoxHome).transform),
                 ("_UseOriginalScaleOnInspection", true), ("_OnInUseCollidersToDisable", new List<Collider> { boxCollider }),
                 ("_InteractorColliders", new List<Collider> { _LidCollider }), ("_TransitionObjects", new List<GameObject> { glow }),
@@ -63,7 +64,7 @@ namespace Game.Tests
 
             Swipe(0.4f, 0f);
             Run(0.7f);
-            Assert.True(Angle(Quaternion.Euler(-90, 90, 0), _Box.transform.localRotation) < 3f);
+            Assert.True(Angle(Quaternion.Euler(-90, 105, 0), _Box.transform.localRotation) < 3f);
 
             AimAndClick(_InspectionPoint.position);
             Assert.Equal(SelectableObject.State.TransitionToChildObjectInUse, _Box.CurrentState);
@@ -77,8 +78,8 @@ namespace Game.Tests
             Assert.Equal(SelectableObject.State.InUse, _Box.CurrentState);
             Assert.True(_LidCollider.enabled);
             Run(0.5f);
-            // Back from about 100 degrees away; the turn ends a frame short of its end.
-            Assert.True(Angle(Quaternion.Euler(-90, 90, 0), _Box.transform.localRotation) < 10f);
+            // Back from over 100 degrees away; the turn ends a frame, about a tenth of it, short of its end.
+            Assert.True(Angle(Quaternion.Euler(-90, 105, 0), _Box.transform.localRotation) < 12f);
 
             Host.AppButton();
             Host.Frame(FrameTime);
@@ -87,7 +88,7 @@ namespace Game.Tests
             Run(1.05f);
             Assert.Equal(SelectableObject.State.AtOrigin, _Box.CurrentState);
             Assert.True(BoxHome == _Box.transform.position);
-            Assert.Equal(0f, _Glow.material.color.a);
+            Assert.Equal(0.2f, _Glow.material.color.a);
         }
 
         /// <summary>

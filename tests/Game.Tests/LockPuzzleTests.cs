@@ -131,6 +131,10 @@ namespace Game.Tests
             Run(1.1f);
             Assert.Equal(SelectableObject.State.TransitioningToUse, _GemDrawer.CurrentState);
             Assert.False(_GemDrawer.GetComponent<Collider>().enabled);
+
+            Load("House", BuildClock);
+            Host.Frame(FrameTime);
+            Assert.Equal(PuzzleState.Completed, _Clock.GetCurrentState());
         }
 
         /// <summary>

@@ -43,13 +43,14 @@ namespace Game.Tests
             Run(0.5f);
             Assert.True(_Tint.color.a < 1f);
 
-            Run(1.8f);
+            Run(4.2f);
             Assert.False(giggle.isPlaying);
             Run(0.4f);
             Assert.True(giggle.isPlaying);
 
+            Run(6.6f);
             Assert.Equal("Logo", ActiveScene);
-            RunUntil(() => ActiveScene == "InterrogationRoom", 10f);
+            RunUntil(() => ActiveScene == "InterrogationRoom", 3f);
             Assert.Equal(1f, _Tint.color.a);
         }
 
@@ -146,7 +147,7 @@ namespace Game.Tests
 
             Host.Frame(FrameTime);
             Assert.True(secondMessage.activeSelf);
-            camera.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -1));
+            Host.HeadRotation = Quaternion.LookRotation(new Vector3(0, 0, -1));
             Run(2.5f);
             Assert.Equal("Credits", ActiveScene);
             RunUntil(() => ActiveScene == "InterrogationRoom", 3f);

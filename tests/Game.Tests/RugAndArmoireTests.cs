@@ -38,7 +38,7 @@ namespace Game.Tests
                 ("_MosiacPieceInventoryNames", new List<string> { "MosiacPiece1", "MosiacPiece2" }));
             Add<BathroomRugSlide>(rug, ("_StartLocation", Make("RugStart", RugPlace).transform), ("_EndLocation", Make("RugEnd", RugPlace + new Vector3(-1, 0, 0)).transform),
                 ("_HighlightedGameObject", Make("RugHighlight")), ("_Collider", rug.AddComponent<BoxCollider>()), ("_MosiacPuzzle", _Mosaic), ("_WaypointRequirement", _A),
-                ("_AddMosiacPieces", pieces), ("_AudioSource", rug.AddComponent<AudioSource>()), ("_RugSlide", Clip("RugSlide")));
+                ("_AddMosiacPieces", pieces), ("_AudioSource", rug.AddComponent<AudioSource>()), ("_RugSlide", Clip("RugSlide")), ("_SlideTime", 1.2f));
 
             _Rings = new[] { Part(armoire, "Ring0", new Vector3(-2, 0, 0)), Part(armoire, "Ring1", new Vector3(2, 0, 0)) };
             _DoorOpen = AnimationWith(Make("ArmoireDoor"), "ArmoireDoorOpen");
@@ -71,7 +71,7 @@ namespace Game.Tests
             Load("House", BuildBathroomAndBedroom);
             AimAndClick(RugPlace);
             Assert.True(PersistentData.Instance.RugMoved);
-            Run(1.2f);
+            Run(1.4f);
             Assert.InRange(_Rug.position.x, -2.01f, -1.99f);
             Assert.True(_Slot.enabled);
 

@@ -14,6 +14,7 @@ namespace Game.Tests
 
         private SlideBlockPuzzle _Puzzle;
         private GameObject _Winner;
+        private GameObject _Blocker;
         private GameObject _WinnerParent;
         private Animation _Lock;
 
@@ -36,12 +37,12 @@ namespace Game.Tests
             Host.SetField(_Object, "_CustomInteractionTransform", view);
             Host.SetField(_Object, "_OriginalRotation", new Vector3(-90, 0, 0));
             _Winner = Piece(box, "Winner", 1);
-            GameObject blocker = Piece(box, "Blocker", 2);
+            _Blocker = Piece(box, "Blocker", 2);
             _WinnerParent = Make("WinnerParent");
             _Lock = AnimationWith(Make("JewelBoxLock"), "LockOpen");
             _Puzzle = Add<SlideBlockPuzzle>(box, ("_WinnerPiece", _Winner.GetComponent<SlideBlockPuzzlePiece>()), ("_PuzzleName", "SlideBlocks"), ("_ParentObject", _Object),
                 ("_WinnerPieceLocation", new List<Vector2> { new Vector2(0, 0) }), ("_BoardWidth", 3), ("_BoardHeight", 2),
-                ("_PuzzlePieces", new List<SlideBlockPuzzlePiece> { _Winner.GetComponent<SlideBlockPuzzlePiece>(), blocker.GetComponent<SlideBlockPuzzlePiece>() }),
+                ("_PuzzlePieces", new List<SlideBlockPuzzlePiece> { _Winner.GetComponent<SlideBlockPuzzlePiece>(), _Blocker.GetComponent<SlideBlockPuzzlePiece>() }),
                 ("_PuzzlePieceMoveAudioClips", new List<AudioClip> { Clip("Slide") }), ("_PuzzlePieceMoveAudioSource", box.AddComponent<AudioSource>()),
                 ("_LockAnimation", _Lock), ("_WinnerPieceParent", _WinnerParent));
         }
@@ -61,6 +62,9 @@ namespace Game.Tests
             DragWinner(new Vector3(-0.045f, 0, 0));
             DragWinner(new Vector3(0, -0.045f, 0));
             Assert.Equal(start, _Winner.transform.localPosition);
+            Vector3 blockerStart = _Blocker.transform.localPosition;
+            HoldAndMove(_Blocker.transform.position, new Vector3(-0.045f, 0, 0));
+            Assert.Equal(blockerStart, _Blocker.transform.localPosition);
             Assert.Equal(PuzzleState.Unstarted, _Puzzle.GetCurrentState());
 
             DragWinner(new Vector3(0.045f, 0, 0));

@@ -111,10 +111,12 @@ namespace Game.Tests
             Run(2.4f);
             Assert.False(first.activeSelf);
 
-            Assert.True(subtitles.TryShowSubtitle("BathroomDoorLocked", 0f));
+            Assert.True(subtitles.TryShowSubtitle("BathroomDoorLocked", 2f));
             GameObject second = GameObject.Find("Subtitle(Clone)");
             Assert.True(subtitles.TryShowSubtitle("SinkTurnedOn", 0f, null, true));
             Assert.False(second.activeSelf);
+            // Shown with time 0, it stays: the replaced one's fade-in, stopped, cannot time it out.
+            Run(4f);
             Assert.Equal("Water runs. The mirror fogs up.", GameObject.Find("Subtitle(Clone)").GetComponent<TMPro.TextMeshPro>().text);
         }
     }
