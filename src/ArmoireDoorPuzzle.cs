@@ -83,6 +83,7 @@ public class ArmoireDoorPuzzle : MonoBehaviour, IPuzzle
     {
         if (_SelectableObjectParent.UniqueName == inSelectableObjectName)
         {
+            GameInstance.Instance.HandleObjectTransitionToOrigin -= WinningTransitionComplete;
             PerformCompleteActions();
         }
     }
@@ -114,9 +115,9 @@ public class ArmoireDoorPuzzle : MonoBehaviour, IPuzzle
         foreach (ArmoireDoorPuzzleRing ring in _PuzzleRings)
         {
             // eulerAngles gives 0 to 360, so the < -1 branch never fires and about 359 counts as
-            // unsolved; a ring must land near 0.
+            // unsolved; a ring must land near 0. A half turn reads back as (0, 180, 180).
             Vector3 ringRot = ring.transform.localRotation.eulerAngles;
-            if (ringRot.x > 1 || ringRot.x < -1)
+            if (ringRot.x > 1 || ringRot.x < -1 || ringRot.y > 1 || ringRot.z > 1)
             {
                 isComplete = false;
                 break;

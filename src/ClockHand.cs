@@ -111,13 +111,16 @@ public class ClockHand : SelectableInteractor
 
     public void HandleControllerSwipe(SwipeType inSwipeType)
     {
+        if (inSwipeType != SwipeType.HorizontalNegative && inSwipeType != SwipeType.HorizontalPositive)
+        {
+            return;
+        }
 		_AudioSource.clip = _HandMovedClip;
 		_AudioSource.Play ();
         if (inSwipeType == SwipeType.HorizontalNegative)
         {
-            // Wraps below 0. With interval 20, 0 - 20 = -20 becomes 340. Exactly 360 is not
-            // wrapped, so stepping up from 340 gives 360 while stepping down from 20 gives 0. Both
-            // face the same way but compare unequal.
+            // Wraps below 0. With interval 20, 0 - 20 = -20 becomes 340, and stepping up from 340
+            // gives 0 again.
             float newVal = _LocalRot - _PuzzleParent.WheelDegreeInterval;
             if (newVal > 360)
             {
@@ -134,9 +137,9 @@ public class ClockHand : SelectableInteractor
         else if (inSwipeType == SwipeType.HorizontalPositive)
         {
             float newVal = _LocalRot + _PuzzleParent.WheelDegreeInterval;
-            if (newVal > 360)
+            if (newVal >= 360)
             {
-                newVal = _PuzzleParent.WheelDegreeInterval;
+                newVal = newVal - 360;
             }
             else if (newVal < 0)
             {

@@ -108,6 +108,7 @@ public class ClockHandsPuzzle : MonoBehaviour, IPuzzle
 	{
 		if(_SelectableObjectParent.UniqueName == inSelectableObjectName)
 		{
+			GameInstance.Instance.HandleObjectTransitionToOrigin -= WinningTransitionComplete;
 			// The gem drawer opens only after the object has returned to origin.
 			_GemDrawer.OnSelected();
 			HandlePuzzleState();

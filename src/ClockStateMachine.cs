@@ -44,6 +44,7 @@ public class ClockStateMachine : MonoBehaviour
 		clockOn = false;
 		clockAnim.SetBool("Activate",false);
 		glowClockAnim.SetBool("Activate",false);
+		_ClockMachineAudioSource.Stop();
 	}
 
 	/// <summary>

@@ -131,6 +131,7 @@ public class ComboLockPuzzle : MonoBehaviour, IPuzzle
 	{
 		if(_SelectableObject.UniqueName == inSelectableObjectName)
 		{
+			GameInstance.Instance.HandleObjectTransitionToOrigin -= WinningTransitionComplete;
 			PerformCompleteActions();
 		}
 	}

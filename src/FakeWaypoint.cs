@@ -75,7 +75,7 @@ public class FakeWaypoint : MonoBehaviour, ISelectable
 	
 	public void OnSelected()
 	{
-		
+		selected = true;
 	}
 	
 	public void WhileSelected()
@@ -145,9 +145,8 @@ public class FakeWaypoint : MonoBehaviour, ISelectable
 			
 			_Renderer.material.SetFloat("_SliceAmount", Mathf.Lerp(sliceAmount, _MatMaxSlice, (_MatSliceSpeed * Time.deltaTime)));
 			
-			// selected is never set here, and a Lerp toward 0 seldom reaches exactly 0, so this
-			// branch may not deactivate the object.
-			if(selected && _MatCurrentAlpha == 0)
+			// A Lerp toward 0 never reaches exactly 0, so a faded-out selection is put away just above it.
+			if(selected && _MatCurrentAlpha < 0.01f)
 			{
 				this.gameObject.SetActive(false);
 			}

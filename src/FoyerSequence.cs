@@ -143,6 +143,7 @@ public class FoyerSequence : MonoBehaviour
     {
         if (_FinalPuzzleSelectableObject.UniqueName == inSelectableObjectName)
         {
+            GameInstance.Instance.HandleObjectTransitionToOrigin -= WinningTransitionComplete;
             _FoyerWaypoint.IsEnabled = true;
             _FoyerFog.SetActive(true);
         }

@@ -77,8 +77,8 @@ public class InterrogationRoom_SelectableObject : MonoBehaviour, IFromSpawner, I
             case State.TransitionToSelected:
                 {
                     // Fraction of the transition done. 0.75 s into 1.5 s gives 0.5. A transition
-                    // time of zero gives infinity or NaN, which fails the check and finishes at
-                    // once.
+                    // time of zero gives infinity or NaN, which fails the check and puts the object
+                    // in place at once.
                     float lerpValue = (Time.time - _TransitionStartTime) / _InpectionTransitionTime;
                     if (lerpValue <= 1.0f)
                     {
@@ -90,6 +90,9 @@ public class InterrogationRoom_SelectableObject : MonoBehaviour, IFromSpawner, I
                     {
                         isSelectionAvailable = true;
                         lerpValue = 1.0f;
+                        transform.position = _InspectionTransform.position;
+                        transform.localScale = _OriginalScale * _InspectionScale;
+                        transform.rotation = _InspectionTransform.rotation;
                         _CurrentState = State.Selected;
 						// Subscribed only once fully in place, so the player's exit action cannot
 						// start the return mid-transition.
@@ -116,6 +119,9 @@ public class InterrogationRoom_SelectableObject : MonoBehaviour, IFromSpawner, I
                     {
                         isSelectionAvailable = true;
                         lerpValue = 1.0f;
+                        transform.position = _StartPosition;
+                        transform.localScale = _OriginalScale;
+                        transform.rotation = _StartRotation;
                         _CurrentState = State.Unselected;
                         if (OnTransitionedToUnSelected != null)
                         {

@@ -31,6 +31,7 @@ public class InventoryInterface : MonoBehaviour
 			if (obj == null)
 			{
 				Debug.LogError("Prefab " + items[i] + " is missing from resources");
+				continue;
 			}
 
 			// Evenly spaced angles: 4 items sit at 0, 90, 180 and 270 degrees. Sin goes to x and

@@ -59,8 +59,8 @@ public class MosiacPuzzle : MonoBehaviour, IPuzzle
         {
             Ray ray = GameInstance.Instance.CurrentPlayer.RayGiver.GetRay();
             RaycastHit hit;
-            // This value is passed in the max distance position of Raycast, not as a layer mask.
-            if(Physics.Raycast(ray, out hit, PieceSelectionLayerMask))
+            // The field holds the pieces' layer number (see HandleDeSelection), so the mask is built from it.
+            if(Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << PieceSelectionLayerMask))
             {
                 if(hit.collider != null && hit.collider.gameObject != null)
                 {
@@ -135,6 +135,7 @@ public class MosiacPuzzle : MonoBehaviour, IPuzzle
     {
         if (_SelectableObjectParent.UniqueName == inSelectableObjectName)
         {
+            GameInstance.Instance.HandleObjectTransitionToOrigin -= WinningTransitionComplete;
             _SelectableObjectCollider.enabled = false;
             foreach (Animation anim in _OnWinAnimations)
             {

@@ -40,6 +40,7 @@ public class MosiacPuzzlePiece : MonoBehaviour, ISelectable
 
     // Use this for initialization
     void Start () {
+        _CurrentRotation = _InitialRotaion;
     }
 
     private void Update()
@@ -70,14 +71,13 @@ public class MosiacPuzzlePiece : MonoBehaviour, ISelectable
         _CurrentRotation = newZ;
         Quaternion toRot = Quaternion.Euler(0f, 0f, _CurrentRotation);
         float elapsedTime = 0.0f;
-        // The loop ends just short of the target, so the final frame may stop slightly before
-        // toRot.
         while (elapsedTime < _RotationTime)
         {
             transform.localRotation = Quaternion.Slerp(fromRot, toRot, (elapsedTime / _RotationTime));
             elapsedTime += Time.deltaTime;
             yield return null;
         }
+        transform.localRotation = toRot;
         _IsRotating = false;
     }
 
@@ -136,6 +136,9 @@ public class MosiacPuzzlePiece : MonoBehaviour, ISelectable
     {
         // The mask field is assigned as a layer index here, so it must hold a valid layer number.
         gameObject.layer = _PuzzleParent.PieceSelectionLayerMask;
+        _IsSelected = false;
+        GameInstance.Instance.ControllerSwipeEvent -= HandleControllerSwipe;
+        _PuzzleParent.CurrentlySelectedPiece = null;
     }
 
     public void WhileSelected()

@@ -130,8 +130,7 @@ public class MusicBox : MonoBehaviour
             else
             {
                 _SwipeHint.SetActive(true);
-                // Not unsubscribed when leaving, so the swipe handler can remain attached after an
-                // exit.
+                // Unsubscribed on the first swipe or when leaving.
                 GameInstance.Instance.ControllerSwipeEvent += HandleSwipeEvent;
             }
         }
@@ -149,6 +148,7 @@ public class MusicBox : MonoBehaviour
             _ClickHint.SetActive(false);
             _WaitForClick = false;
             _InspectionLight.gameObject.SetActive(false);
+            GameInstance.Instance.ControllerSwipeEvent -= HandleSwipeEvent;
         }
     }
 }

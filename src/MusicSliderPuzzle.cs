@@ -67,6 +67,7 @@ public class MusicSliderPuzzle : MonoBehaviour, IPuzzle
     {
         if (_SelecteableObjectParent.UniqueName == inSelectableObjectName)
         {
+            GameInstance.Instance.HandleObjectTransitionToOrigin -= WinningTransitionComplete;
             PerformCompleteActions();
         }
     }

@@ -243,7 +243,8 @@ public class Player : MonoBehaviour
         }
         GameInstance.Instance.CurrentlyInspectedInventoryItem = string.Empty;
         CurrentState = PreviousState;
-        PreviousState = State.Puzzle;
+        // The inventory opens only from Stationary, so an item added inside it closes back to that.
+        PreviousState = State.Stationary;
     }
 
     private void HandleObjectBeingExamined(string inSelectableObjectName)

@@ -8,6 +8,9 @@ public class SelectableInspector : SelectableInteractor {
 
 	public override void OnSelected() {
 		base.OnSelected();
+		if (_OptionalWaypointRequirement != null && GameInstance.Instance.CurrentPlayer.CurrentWaypoint != _OptionalWaypointRequirement) {
+			return;
+		}
 		// The parent object receives the inspector and the rotation it should take.
 		_ParentSelectableObject.HandleInspectorSelected(this, _ParentObjectRotation);
 	}

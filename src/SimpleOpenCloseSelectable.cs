@@ -70,8 +70,7 @@ public class SimpleOpenCloseSelectable : MonoBehaviour, ISelectable
 
     public void OnHighlighted()
     {
-        // Only the highlight for the current state is toggled. A selection that flips the state
-        // while highlighted leaves the old highlight on.
+        // Only the highlight for the current state is turned on; leaving turns both off.
         if (_State == State.Closed)
         {
             if (_ClosedHighlightGameObject != null)
@@ -94,19 +93,13 @@ public class SimpleOpenCloseSelectable : MonoBehaviour, ISelectable
 
     public void OnUnHighlighted()
     {
-        if (_State == State.Closed)
+        if (_ClosedHighlightGameObject != null)
         {
-            if (_ClosedHighlightGameObject != null)
-            {
-                _ClosedHighlightGameObject.SetActive(false);
-            }
+            _ClosedHighlightGameObject.SetActive(false);
         }
-        else
+        if (_OpenHighlightGameObject != null)
         {
-            if (_OpenHighlightGameObject != null)
-            {
-                _OpenHighlightGameObject.SetActive(false);
-            }
+            _OpenHighlightGameObject.SetActive(false);
         }
     }
 

@@ -295,6 +295,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
+        public const float Infinity = float.PositiveInfinity;
 
         public static float Lerp(float inA, float inB, float inT) { return inA + (inB - inA) * Clamp01(inT); }
         public static float Clamp01(float inV) { return inV < 0 ? 0 : inV > 1 ? 1 : inV; }

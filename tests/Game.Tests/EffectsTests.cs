@@ -147,18 +147,23 @@ namespace Game.Tests
             SimpleOpenCloseSelectable drawer = null;
             AudioSource drawerAudio = null;
             AudioSource propAudio = null;
+            GameObject closedGlow = null;
             Load("Room", () =>
             {
                 animator = Make("Drawer").AddComponent<Animator>();
                 drawerAudio = Source("DrawerAudio");
+                closedGlow = Make("ClosedGlow");
                 drawer = Add<SimpleOpenCloseSelectable>(animator.gameObject, ("_Animator", animator), ("_AudioSource", drawerAudio),
-                    ("_OpenSound", Clip("DrawerOpen")), ("_CloseSound", Clip("DrawerClose")));
+                    ("_OpenSound", Clip("DrawerOpen")), ("_CloseSound", Clip("DrawerClose")), ("_ClosedHighlightGameObject", closedGlow), ("_OpenHighlightGameObject", Make("OpenGlow")));
                 propAudio = Make("Clock").AddComponent<AudioSource>();
                 Add<PropRandomSFX>(propAudio.gameObject, ("_SFXArray", new[] { Clip("Creak", 1f) }), ("_LowerRange", 1f), ("_UpperRange", 2f));
             });
+            drawer.OnHighlighted();
             drawer.OnSelected();
             Assert.True(animator.GetBool("Open"));
             Assert.Equal("DrawerOpen", drawerAudio.clip.name);
+            drawer.OnUnHighlighted();
+            Assert.False(closedGlow.activeSelf);
             drawer.OnSelected();
             Assert.False(animator.GetBool("Open"));
             Assert.Equal("DrawerClose", drawerAudio.clip.name);

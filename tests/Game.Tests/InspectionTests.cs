@@ -92,16 +92,18 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Selection needs the player at the object's waypoint and nothing else selected.
+        /// Selection needs the player at the object's waypoint and nothing else selected; an
+        /// inspector needs the player at its own waypoint.
         /// </summary>
         [Fact]
         public void ObjectIsSelectedOnlyFromItsWaypointAndAlone()
         {
             SelectableObject other = null;
+            Waypoint elsewhere = null;
             Load("House", () =>
             {
                 BuildHouse();
-                Waypoint elsewhere = MakeWaypoint("Elsewhere", new Vector3(5, 0, 0));
+                elsewhere = MakeWaypoint("Elsewhere", new Vector3(5, 0, 0));
                 other = Add<SelectableObject>(Make("Other", new Vector3(0, EyeHeight, -2.5f)), ("_UniqueName", "Other"), ("_AssociatedWaypoint", elsewhere));
             });
             Host.Frame(FrameTime);
@@ -113,6 +115,12 @@ namespace Game.Tests
             other.OnSelected();
             Assert.Equal(SelectableObject.State.AtOrigin, other.CurrentState);
             Assert.Same(_Box, GameInstance.Instance.CurrenlySelectedObject);
+
+            Run(1f);
+            SelectableInspector lid = _LidCollider.GetComponent<SelectableInspector>();
+            Host.SetField(lid, "_OptionalWaypointRequirement", elsewhere);
+            lid.OnSelected();
+            Assert.Equal(SelectableObject.State.InUse, _Box.CurrentState);
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace Game.Tests
         [Fact]
         public void AppButtonOpensTheWheelWithTheItemsAndClosesItBackAtTheWaypoint()
         {
-            PersistentData.Instance.InventoryPrefabs = new List<string> { "KeyInventoryItem" };
+            PersistentData.Instance.InventoryPrefabs = new List<string> { "KeyInventoryItem", "MissingInventoryItem" };
             Load("House", BuildHouse);
             Host.Frame(FrameTime);
 
@@ -78,7 +78,9 @@ namespace Game.Tests
             Transform spawnPoint = GameObject.Find("InventorySpawnPoint").transform;
             Transform key = GameObject.Find("KeyInventoryItem(Clone)").transform;
             Assert.True(spawnPoint.position + new Vector3(0, 0, 0.25f) == key.position);
-            Assert.True(spawnPoint.position + new Vector3(0, 0, -0.25f) == GameObject.Find("FlashlightInventoryItem(Clone)").transform.position);
+            // The item with no prefab leaves its place empty; the ones after it still come.
+            float radians = 2f / 3f * Mathf.PI * 2;
+            Assert.True(spawnPoint.position + new Vector3(Mathf.Sin(radians) * 0.25f, 0, Mathf.Cos(radians) * 0.25f) == GameObject.Find("FlashlightInventoryItem(Clone)").transform.position);
 
             Host.Touch(new Vector2(0.5f, 0.5f));
             Host.Frame(FrameTime);
@@ -95,6 +97,27 @@ namespace Game.Tests
             Assert.True(new Vector3(0, EyeHeight, 0) == _Player.transform.position);
             Assert.Null(GameObject.Find("KeyInventoryItem(Clone)"));
             Assert.Equal("ComeFromInventory", _PlayerAudio.clip.name);
+        }
+
+        /// <summary>
+        /// An item picked up while the wheel is open: closing the wheel still goes back to standing.
+        /// </summary>
+        [Fact]
+        public void ItemAddedWithTheWheelOpenClosesBackToStanding()
+        {
+            Load("House", BuildHouse);
+            Host.Frame(FrameTime);
+            Host.AppButton();
+            Host.Frame(FrameTime);
+            AimAndClick(KeyPlace);
+            Run(1.1f);
+            Click();
+            Assert.True(Inventory.Instance.HasPrefab("KeyInventoryItem"));
+
+            Host.AppButton();
+            Host.Frame(FrameTime);
+            Assert.Equal(Player.State.Stationary, _Player.CurrentState);
+            Assert.True(_Flashlight.gameObject.activeSelf);
         }
     }
 }

@@ -94,7 +94,7 @@ namespace Game.Tests
             GameObject drawer = Make("GemDrawer", new Vector3(-3, EyeHeight, 3));
             _GemDrawer = Add<SelectableObject>(drawer, ("_UniqueName", "GemDrawer"), ("_AssociatedWaypoint", _A), ("_OriginalLocation", drawer.transform));
             _Hands = new ClockHand[2];
-            _Clock = Add<ClockHandsPuzzle>(go, ("_UniqueName", "Clock"), ("_WinningMinuteHandRotation", 40f), ("_WinningHourHandRotation", 340f),
+            _Clock = Add<ClockHandsPuzzle>(go, ("_UniqueName", "Clock"), ("_WinningMinuteHandRotation", 40f), ("_WinningHourHandRotation", 0f),
                 ("_SelectableObjectParent", _Object), ("_GemDrawer", _GemDrawer), ("_GemDrawerBlocker", drawer.AddComponent<BoxCollider>()));
             for (int i = 0; i < 2; i++)
             {
@@ -120,13 +120,15 @@ namespace Game.Tests
         {
             Load("House", BuildClock);
             TakeIntoUse();
+            SetHand(_Hands[1], -0.3f);
             SetHand(_Hands[0], 0.3f, 0.3f);
             Assert.Equal(40f, _Hands[0].LocalRotation);
             Assert.Equal(PuzzleState.Started, PersistentData.Instance.GetPuzzleState(_Clock));
             Assert.Equal(SelectableObject.State.InUse, _Object.CurrentState);
 
-            SetHand(_Hands[1], -0.3f);
-            Assert.Equal(340f, _Hands[1].LocalRotation);
+            // From 340 a step up comes round to 0.
+            SetHand(_Hands[1], 0.3f);
+            Assert.Equal(0f, _Hands[1].LocalRotation);
             Assert.Equal(PuzzleState.Completed, PersistentData.Instance.GetPuzzleState(_Clock));
             Run(1.1f);
             Assert.Equal(SelectableObject.State.TransitioningToUse, _GemDrawer.CurrentState);

@@ -118,10 +118,11 @@ namespace Game.Tests
             Assert.False(Inventory.Instance.HasPrefab("ArmoireRing"));
 
             TakeIntoUse();
-            TurnRing(_Rings[0], 1);
+            TurnRing(_Rings[0], 11);
             TurnRing(_Rings[1], 1);
+            // A ring half turned, at 180 degrees, is not back at zero.
             Assert.Equal(PuzzleState.Started, _Door.GetCurrentState());
-            TurnRing(_Rings[0], 1);
+            TurnRing(_Rings[0], 9);
             Assert.Equal(PuzzleState.Completed, new PersistentData().GetPuzzleState(_Door));
             Assert.False(_DoorOpen.isPlaying);
             Run(1.1f);
