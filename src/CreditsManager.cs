@@ -132,8 +132,8 @@ public class CreditsManager : MonoBehaviour {
             }
         } else if (!tbcSeen) {
             // After that, the first message must be looked at again before the three-second end
-            // countdown runs.
-            if (_TBC.GetComponent<LookCheckScare>().IsTargetVisible()) {
+            // countdown runs; before the credits finish, looking at it does nothing.
+            if (creditsFinished && _TBC.GetComponent<LookCheckScare>().IsTargetVisible()) {
                 tbcSeen = true;
                 time = 3f;
             }
@@ -152,8 +152,8 @@ public class CreditsManager : MonoBehaviour {
 
     void LoadCredits() {
         TextAsset jsonText = Resources.Load("Credits") as TextAsset;
-        // Splits on any line break; a "\r\n" pair may leave an empty entry between its halves.
-        _Credits = System.Text.RegularExpressions.Regex.Split(jsonText.text, "\n|\r|\r\n");
+        // Splits on any line break; a "\r\n" pair is tried first, so it counts as one break.
+        _Credits = System.Text.RegularExpressions.Regex.Split(jsonText.text, "\r\n|\n|\r");
     }
 
     void NextCredit() {

@@ -174,8 +174,9 @@ public class DollOnBedScare : MonoBehaviour {
 	
 	void Update () 
 	{
-		// Debug key; it also marks the scare as seen, and pressing it again starts another intro.
-		if(Input.GetKeyDown(KeyCode.S))
+		// Debug key, in the editor only; it also marks the scare as seen, and pressing it again
+		// starts another intro.
+		if(Application.isEditor && Input.GetKeyDown(KeyCode.S))
 		{
 			StartCoroutine(ScareIntro());
 			GameInstance.Instance.HandleLeavingObjectExamined -= HandleLeavingObjectExamined;
@@ -216,10 +217,10 @@ public class DollOnBedScare : MonoBehaviour {
 
 			}
 
-			if(flickerOn)
+			if(flickerOn && !IsInvoking("Flicker"))
 			{
-				// Queues another Invoke every frame while flickering, so many toggles pile up;
-				// StopFlicker's CancelInvoke clears all of them.
+				// Queues the next toggle once the last one has run; StopFlicker's CancelInvoke
+				// clears it.
 				Invoke("Flicker", Random.Range(.1f, .7f));
 			}
 		}

@@ -64,8 +64,8 @@ public class Flashlight : MonoBehaviour
     }
 
     /// <summary>
-    /// Forces full brightness with no sound and no overlay change, and cancels every pending
-    /// Flicker invoke.
+    /// Forces full brightness with no sound, and cancels every pending Flicker invoke; a light
+    /// switched off through On is on again, its overlay lifted as On does.
     /// </summary>
     public void ACTUALLYON()
     {
@@ -73,6 +73,11 @@ public class Flashlight : MonoBehaviour
         {
             flashlightSFX.Stop();
         }
+        if (!_On)
+        {
+            fadetoBlack.color = new Color(0,0,0, fadetoBlack.color.a - 0.1f);
+        }
+        _On = true;
         CancelInvoke();
         flickerOn = false;
         _Light.enabled = true;
@@ -90,9 +95,12 @@ public class Flashlight : MonoBehaviour
                 flashlightSFX.loop = true;
                 flashlightSFX.Play();
             }
-            // A new Flicker is queued every frame while flickerOn is set. CancelInvoke in
-            // StopFlicker and ACTUALLYON clears all of them.
-            Invoke("Flicker", Random.Range(minFlickerSpeed, maxFlickerSpeed));
+            // The next Flicker is queued once the last one has run. CancelInvoke in StopFlicker and
+            // ACTUALLYON clears it.
+            if (!IsInvoking("Flicker"))
+            {
+                Invoke("Flicker", Random.Range(minFlickerSpeed, maxFlickerSpeed));
+            }
         }
     }
 
@@ -121,10 +129,13 @@ public class Flashlight : MonoBehaviour
     {
         CancelInvoke();
         _LightShaft.SetActive(true);
+        // Lowers the overlay alpha by 0.1 only when the dim flicker phase was showing.
+        if (_Light.intensity != maxIntensity)
+        {
+            fadetoBlack.color = new Color(0,0,0, fadetoBlack.color.a - 0.1f);
+        }
         _Light.intensity = maxIntensity;
         flickerOn = false;
-        // Lowers the overlay alpha by 0.1 whichever flicker phase was showing.
-        fadetoBlack.color = new Color(0,0,0, fadetoBlack.color.a - 0.1f);
         if (flashlightSFX.isPlaying)
         {
             flashlightSFX.Stop();

@@ -10,9 +10,12 @@ public class LightFlicker : MonoBehaviour
 
     void Update()
     {
-        // Queues one toggle every frame, each after a random delay between minFlickerSpeed and
-        // maxFlickerSpeed seconds.
-        Invoke("Flicker", Random.Range(minFlickerSpeed, maxFlickerSpeed));
+        // Queues the next toggle once the last one has run, after a random delay between
+        // minFlickerSpeed and maxFlickerSpeed seconds.
+        if (!IsInvoking("Flicker"))
+        {
+            Invoke("Flicker", Random.Range(minFlickerSpeed, maxFlickerSpeed));
+        }
     }
 
     void Flicker()

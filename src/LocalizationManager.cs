@@ -103,12 +103,13 @@ using UnityEngine;
                     continue;
                 }
 
-                // Lines must have exactly one '='. A line without '=' gives one part, and indexing
-                // [1] throws.
-                string[] currentline = l.Split('=');
+                // The key ends at the first '='; the value keeps any later one. A line without '='
+                // is logged and skipped.
+                string[] currentline = l.Split(new char[] { '=' }, 2);
                 if (currentline.Length != 2)
                 {
                     Debug.LogError("Formatting issue in line " + l);
+                    continue;
                 }
                 // Dictionary.Add throws on a repeated key, so each key may appear only once per
                 // file.

@@ -143,6 +143,11 @@ public class MusicFader : MonoBehaviour
         {
             inAudioSource.volume = vol;
             yield return new WaitForSeconds(0.1f);
+            // A fade-up started on this source since then takes it over.
+            if (_CurrentPlayingIndex > -1 && _AudioSources[_CurrentPlayingIndex] == inAudioSource)
+            {
+                yield break;
+            }
             vol -= 0.1f;
         }
         inAudioSource.Stop();
@@ -163,6 +168,7 @@ public class MusicFader : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
             vol += 0.1f;
         }
+        inAudioSource.volume = 1.0f;
         if (OnFadeUpCompleted != null)
         {
             OnFadeUpCompleted();

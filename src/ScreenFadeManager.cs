@@ -88,10 +88,12 @@ public class ScreenFadeManager : MonoBehaviour {
 			break;
 		}
 
-		// This flag is set only by the fade-in branch, so a fade started by FadeIn() with no End()
+		// This flag is set only by the fade-in branch; a fade started by FadeIn() with no End()
 		// call reaches here with no load operation set.
 		if (endScene == true) {
-			_LevelLoadASync.allowSceneActivation = true;
+			if (_LevelLoadASync != null) {
+				_LevelLoadASync.allowSceneActivation = true;
+			}
 			endScene = false;
 		}
 	}

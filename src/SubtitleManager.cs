@@ -130,7 +130,7 @@ public class SubtitleManager : MonoBehaviour
 	
 	public void StartFadeout()
 	{
-		StartCoroutine(FadeOutStationarySubtitle());
+		StartCoroutine("FadeOutStationarySubtitle");
 	}
 	
 	public void ImmediateFadeOut()
@@ -147,6 +147,10 @@ public class SubtitleManager : MonoBehaviour
 		//get rid of it
 		if(_SubtitleText != null)
 		{
+			// Its running fades and pending fade-out stop with it, so none reaches the next one.
+			CancelInvoke();
+			StopCoroutine("FadeInSubtitle");
+			StopCoroutine("FadeOutStationarySubtitle");
 			_SubtitleText.gameObject.SetActive(false);
 			_SubtitleText = null;
 

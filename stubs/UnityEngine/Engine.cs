@@ -83,6 +83,11 @@ namespace UnityEngine
         /// <summary>
         /// A setting: the folder named by Host.PersistentDataPath (from GAME_DATA_PATH by default).
         /// </summary>
+        /// <summary>
+        /// The host runs the scripts as a player does, not as the editor.
+        /// </summary>
+        public static bool isEditor { get { return false; } }
+
         public static string persistentDataPath
         {
             get

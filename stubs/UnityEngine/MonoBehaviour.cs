@@ -15,10 +15,10 @@ namespace UnityEngine
         /// <summary>
         /// Starts this behaviour's coroutine method by name, so StopCoroutine can stop it by that name.
         /// </summary>
-        public Coroutine StartCoroutine(string inMethodName, object inValue)
+        public Coroutine StartCoroutine(string inMethodName, object inValue = null)
         {
             MethodInfo method = GetType().GetMethod(inMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            return Begin(new Coroutine(this, (IEnumerator)method.Invoke(this, new[] { inValue }), inMethodName));
+            return Begin(new Coroutine(this, (IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { inValue }), inMethodName));
         }
 
         private static Coroutine Begin(Coroutine inCoroutine)
@@ -50,6 +50,11 @@ namespace UnityEngine
         public void CancelInvoke()
         {
             Runtime.Invokes.RemoveAll(i => ReferenceEquals(i.Owner, this));
+        }
+
+        public bool IsInvoking(string inMethodName)
+        {
+            return Runtime.Invokes.Exists(i => ReferenceEquals(i.Owner, this) && i.Method == inMethodName);
         }
 
         public static void print(object inMessage)

@@ -18,8 +18,9 @@ namespace Game.Tests
             Load("House", () =>
             {
                 bedroom = MakeWaypoint("Bedroom", Vector3.zero);
-                hallway = MakeWaypoint("Hallway", new Vector3(0, 0, 1.39f), Waypoint.Room.Hallway);
+                hallway = MakeWaypoint("Hallway", new Vector3(0, 0, 0.695f), Waypoint.Room.Hallway);
                 Connect(bedroom, hallway);
+                Connect(hallway, bedroom);
                 BuildPlayer(bedroom, bedroom, hallway);
                 sources = new[] { Source("Music0"), Source("Music1") };
                 Add<MusicFader>(Make("Music"), ("RoomAmbiences", new[] { Clip("BedroomAmbience", 60), Clip("HallwayAmbience", 60), Clip("BathroomAmbience", 60) }),
@@ -40,6 +41,14 @@ namespace Game.Tests
             Assert.True(sources[1].isPlaying);
             Run(1.2f);
             Assert.False(sources[0].isPlaying);
+
+            // Back to the hallway before the hallway's own fade-down has ended: its music plays on.
+            AimAndClick(bedroom.transform.position);
+            Run(0.5f);
+            AimAndClick(hallway.transform.position);
+            Run(2f);
+            Assert.Equal("HallwayAmbience", sources[1].clip.name);
+            Assert.True(sources[1].isPlaying);
         }
 
         [Theory]

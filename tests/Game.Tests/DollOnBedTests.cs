@@ -46,6 +46,13 @@ namespace Game.Tests
         public void LeavingTheFinishedBoxStartsTheScareThatEndsWithTheSister()
         {
             Load("House", BuildBedroom);
+            // The S key starts nothing in play: it is the editor's.
+            Host.Key(KeyCode.S, true);
+            Host.Frame(FrameTime);
+            Host.Key(KeyCode.S, false);
+            Assert.Null(_Room.clip);
+            Assert.False(PersistentData.Instance.GetScareSeen("DollOnBedScare"));
+
             TakeIntoUse();
             Host.SetField(_Slider, "_CurrentState", PuzzleState.Completed);
             PressAppButton();

@@ -36,14 +36,23 @@ namespace Game.Tests
             });
             HashSet<float> seen = new HashSet<float>();
             HashSet<float> torchSeen = new HashSet<float>();
+            int toggles = 0;
+            int torchToggles = 0;
             for (int i = 0; i < 60; i++)
             {
+                float last = light.intensity;
+                float torchLast = torch.intensity;
                 Host.Frame(FrameTime);
                 seen.Add(light.intensity);
                 torchSeen.Add(torch.intensity);
+                toggles += last == light.intensity ? 0 : 1;
+                torchToggles += torchLast == torch.intensity ? 0 : 1;
             }
             Assert.Equal(new HashSet<float> { 0.6f, 1f }, seen);
             Assert.Equal(new HashSet<float> { 0.6f, 1f }, torchSeen);
+            // One toggle each 0.6 to 1 seconds: at most five in three.
+            Assert.InRange(toggles, 2, 5);
+            Assert.InRange(torchToggles, 2, 5);
             Assert.Equal("Flicker", torchAudio.clip.name);
 
             flicker.StopFlicker();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -82,8 +83,11 @@ namespace Game.Tests
             Assert.Equal("Next", ActiveScene);
         }
 
+        /// <summary>
+        /// SetToColor stops a running fade; FadeIn, with no load given, ends black with no error.
+        /// </summary>
         [Fact]
-        public void SetToColorStopsARunningFade()
+        public void SetToColorStopsARunningFadeAndFadeInEndsBlack()
         {
             Load("Here", MakeFade);
             _Fade.enabled = true;
@@ -92,6 +96,21 @@ namespace Game.Tests
             Run(0.3f);
             Assert.Equal(ScreenFadeManager.FadeState.Disabled, _Fade.State);
             Assert.Equal(1f, _Tint.color.a);
+
+            _Fade.FadeIn();
+            TextWriter console = System.Console.Out;
+            StringWriter log = new StringWriter();
+            System.Console.SetOut(log);
+            try
+            {
+                Run(1.2f);
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+            Assert.Equal(1f, _Tint.color.a);
+            Assert.DoesNotContain("Exception", log.ToString());
         }
 
         [Fact]
@@ -102,30 +121,47 @@ namespace Game.Tests
             SpriteRenderer logo = null;
             GameObject secondMessage = null;
             Host.RegisterScene("InterrogationRoom", () => { });
-            Load("Credits", () =>
+            // The credits file, saved with CRLF line endings, reads the same.
+            string file = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Credits.txt");
+            string saved = File.ReadAllText(file);
+            File.WriteAllText(file, saved.Replace("\n", "\r\n"));
+            try
             {
-                MakeFade();
-                camera = Make("Camera");
-                camera.tag = "MainCamera";
-                GameObject credit = Make("CreditName");
-                credit.AddComponent<TMPro.TextMeshPro>();
-                credit.AddComponent<CreditsName>();
-                Host.RegisterPrefab("CreditName", credit);
-                for (int i = 0; i < positions.Length; i++)
+                Load("Credits", () =>
                 {
-                    positions[i] = Make("CreditPosition" + i, new Vector3(i - 1, 0, 4));
-                }
-                logo = Make("Logo").AddComponent<SpriteRenderer>();
-                logo.color = new Color(0.67f, 0, 0, 0);
-                GameObject firstMessage = Make("ToBeContinued", new Vector3(0, 0, -3));
-                firstMessage.AddComponent<BoxCollider>();
-                firstMessage.AddComponent<LookCheckScare>();
-                secondMessage = Make("ToBeContinued2");
-                secondMessage.SetActive(false);
-                Add<CreditsManager>(Make("Credits"), ("_Clock", Source("Clock", Clip("Clock", 60f))), ("_BurkeNina", Source("Voices", Clip("EndVoices", 2f))),
-                    ("_Music", Source("Music", Clip("CreditsMusic", 60f))), ("_AmbienceClip", Clip("Ambience", 10f)), ("fadeManager", _Fade),
-                    ("_CreditPrefab", credit), ("_CreditPositions", positions), ("_Logo", logo), ("_TBC", firstMessage), ("_TBC2", secondMessage));
-            });
+                    MakeFade();
+                    camera = Make("Camera");
+                    camera.tag = "MainCamera";
+                    GameObject credit = Make("CreditName");
+                    credit.AddComponent<TMPro.TextMeshPro>();
+                    credit.AddComponent<CreditsName>();
+                    Host.RegisterPrefab("CreditName", credit);
+                    for (int i = 0; i < positions.Length; i++)
+                    {
+                        positions[i] = Make("CreditPosition" + i, new Vector3(i - 1, 0, 4));
+                    }
+                    logo = Make("Logo").AddComponent<SpriteRenderer>();
+                    logo.color = new Color(0.67f, 0, 0, 0);
+                    GameObject firstMessage = Make("ToBeContinued", new Vector3(0, 0, -3));
+                    firstMessage.AddComponent<BoxCollider>();
+                    firstMessage.AddComponent<LookCheckScare>();
+                    secondMessage = Make("ToBeContinued2");
+                    secondMessage.SetActive(false);
+                    Add<CreditsManager>(Make("Credits"), ("_Clock", Source("Clock", Clip("Clock", 60f))), ("_BurkeNina", Source("Voices", Clip("EndVoices", 2f))),
+                        ("_Music", Source("Music", Clip("CreditsMusic", 60f))), ("_AmbienceClip", Clip("Ambience", 10f)), ("fadeManager", _Fade),
+                        ("_CreditPrefab", credit), ("_CreditPositions", positions), ("_Logo", logo), ("_TBC", firstMessage), ("_TBC2", secondMessage));
+                });
+                Host.Frame(FrameTime);
+            }
+            finally
+            {
+                File.WriteAllText(file, saved);
+            }
+            // Looking at the message before the credits end moves nothing on.
+            Host.HeadRotation = Quaternion.LookRotation(new Vector3(0, 0, -1));
+            Run(5f);
+            Host.HeadRotation = Quaternion.identity;
+            Assert.Equal("Credits", ActiveScene);
 
             List<GameObject> cards = new List<GameObject>();
             List<string> texts = new List<string>();

@@ -52,14 +52,14 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A missing key reads as null; a line with a second '=' keeps the part before it; a CRLF
-        /// file's empty lines are skipped.
+        /// A missing key reads as null; a value keeps a second '='; a line with none, and a CRLF
+        /// file's empty lines, are skipped.
         /// </summary>
         [Fact]
         public void MissingKeysAndExtraSeparatorsFollowTheFileRules()
         {
             Assert.Null(GetIn("en-US", "NoSuchKey"));
-            Assert.Equal("A", GetIn("es-ES", "Key", "Spanish", "Other=x\r\nKey=A=B\r\n"));
+            Assert.Equal("A=B", GetIn("es-ES", "Key", "Spanish", "Other=x\r\nNo separator\r\nKey=A=B\r\n"));
         }
 
         [Fact]
@@ -87,8 +87,7 @@ namespace Game.Tests
             Assert.True(label == null);
         }
 
-        [Fact]
-        public void SubtitleShowsFadesOutAfterItsTimeAndAForcedOneReplacesIt()
+        private static SubtitleManager LoadSubtitles()
         {
             SubtitleManager subtitles = null;
             Load("Room", () =>
@@ -99,6 +98,13 @@ namespace Game.Tests
                 subtitles = Add<SubtitleManager>(Make("Subtitles"), ("_InspectionTextPrefab", prefab), ("_DefaultObjectSubtitlePosition", Make("Below").transform));
             });
             Host.Frame(FrameTime);
+            return subtitles;
+        }
+
+        [Fact]
+        public void SubtitleShowsFadesOutAfterItsTimeAndAForcedOneReplacesIt()
+        {
+            SubtitleManager subtitles = LoadSubtitles();
 
             Assert.True(subtitles.TryShowSubtitle("BathroomDoorLocked", 1f));
             GameObject first = GameObject.Find("Subtitle(Clone)");
@@ -118,6 +124,32 @@ namespace Game.Tests
             // Shown with time 0, it stays: the replaced one's fade-in, stopped, cannot time it out.
             Run(4f);
             Assert.Equal("Water runs. The mirror fogs up.", GameObject.Find("Subtitle(Clone)").GetComponent<TMPro.TextMeshPro>().text);
+        }
+
+        /// <summary>
+        /// A subtitle hidden while it fades in, shows or fades out, by leaving the object or by a forced one,
+        /// takes its fades with it: the next subtitle, shown to stay, stays.
+        /// </summary>
+        [Fact]
+        public void HiddenSubtitlesFadesDoNotReachTheNextOne()
+        {
+            SubtitleManager subtitles = LoadSubtitles();
+            foreach (float shownFor in new[] { 0.3f, 1.5f, 2.4f })
+            {
+                subtitles.TryShowSubtitle("BathroomDoorLocked", 1f);
+                Run(shownFor);
+                GameInstance.Instance.HandleLeavingObjectExamined("Box");
+                Assert.True(subtitles.TryShowSubtitle("SinkTurnedOn", 0f));
+                Run(3f);
+                Assert.NotNull(GameObject.Find("Subtitle(Clone)"));
+                subtitles.ImmediateFadeOut();
+            }
+
+            subtitles.TryShowSubtitle("BathroomDoorLocked", 1f);
+            Run(2.4f);
+            Assert.True(subtitles.TryShowSubtitle("SinkTurnedOn", 0f, null, true));
+            Run(3f);
+            Assert.NotNull(GameObject.Find("Subtitle(Clone)"));
         }
     }
 }
