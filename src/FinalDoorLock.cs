@@ -116,12 +116,10 @@ public class FinalDoorLock : SelectableInteractor
 		{
 			float tempRot = _LocalRot + _PuzzleParent.LockRotationInterval;
 			
-			// Going past 360 wraps to one interval, not to zero. With an interval of 45 and a
-			// rotation of 360, 405 becomes 45, so 360 and 0 are both reachable but are stored as
-			// different values.
-			if(tempRot > 360)
+			// A full turn wraps back: with an interval of 45, 315 becomes 0 again.
+			if(tempRot >= 360)
 			{
-				tempRot = _PuzzleParent.LockRotationInterval;
+				tempRot = tempRot - 360;
 			}
 			else if(tempRot < 0)
 			{

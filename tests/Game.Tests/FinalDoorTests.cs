@@ -64,13 +64,13 @@ namespace Game.Tests
             _Locks = new GameObject[3];
             _Puzzle = Add<ThreeKeyDoorPuzzle>(door, ("_UniqueName", "FinalDoor"), ("_SelectableObjectParent", _Object), ("_FinalDoorScare", scare));
             List<ThreeKeyDoorPuzzle.LockAndWinningRotation> locks = new List<ThreeKeyDoorPuzzle.LockAndWinningRotation>();
-            float[] marks = { 45, 315, 90 };
+            float[] marks = { 45, 0, 90 };
             for (int i = 0; i < 3; i++)
             {
                 _Locks[i] = Part(door, "Lock" + i, new Vector3(i * 3 - 3, 0, 0));
                 FinalDoorLock doorLock = Add<FinalDoorLock>(_Locks[i], ("_PuzzleParent", _Puzzle), ("_SelectableObjectParent", _Object),
                     ("_OuterRingRenderer", _Locks[i].AddComponent<MeshRenderer>()), ("_InnerRingRenderer", _Locks[i].GetComponent<MeshRenderer>()),
-                    ("_OuterRing", Make("Ring" + i, Vector3.zero, _Locks[i].transform)));
+                    ("_OuterRing", Make("Ring" + i, Vector3.zero, _Locks[i].transform)), ("_StartRotation", i == 1 ? 315f : 0f));
                 locks.Add(new ThreeKeyDoorPuzzle.LockAndWinningRotation { Lock = doorLock, WinningRotation = marks[i] });
             }
             Host.SetField(_Puzzle, "_Locks", locks);
@@ -106,7 +106,8 @@ namespace Game.Tests
             Assert.True(_Ambience[1].isPlaying);
             Assert.Equal(SelectableObject.State.InUse, _Object.CurrentState);
 
-            SetLock(1, 0.3f);
+            // From 315 a step comes round to the mark at 0.
+            SetLock(1, -0.3f);
             SetLock(2, -0.3f, -0.3f);
             Assert.Equal(new[] { true, true, true }, PersistentData.Instance.GetFinalKeysUsed());
             Assert.True(_Ambience[2].isPlaying);
