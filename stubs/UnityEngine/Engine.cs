@@ -81,13 +81,13 @@ namespace UnityEngine
     public static class Application
     {
         /// <summary>
-        /// A setting: the folder named by Host.PersistentDataPath (from GAME_DATA_PATH by default).
-        /// </summary>
-        /// <summary>
         /// The host runs the scripts as a player does, not as the editor.
         /// </summary>
         public static bool isEditor { get { return false; } }
 
+        /// <summary>
+        /// A setting: the folder named by Host.PersistentDataPath (from GAME_DATA_PATH by default).
+        /// </summary>
         public static string persistentDataPath
         {
             get
