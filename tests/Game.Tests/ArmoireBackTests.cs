@@ -6,7 +6,7 @@ using PieceColor = ArmoireBackDoorPuzzleRotatorPiece.Color;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 19: the armoire's back, started with the gem, and the dead body scare that follows.
+    /// The armoire's back, started with the gem, and the dead body scare that follows.
     /// </summary>
     public class ArmoireBackTests : PuzzleTest
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 14, the sink, and job 15, the bathroom door.
+    /// The sink and the bathroom door.
     /// </summary>
     public class BathroomFixtureTests : HouseTest
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 16: the bathroom scare, and the bathroom's layout after it.
+    /// The bathroom scare, and the bathroom's layout after it.
     /// </summary>
     public class BathroomScareTests : HouseTest
     {

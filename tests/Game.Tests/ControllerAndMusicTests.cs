@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 25, room music, and job 26, the controller.
+    /// Room music and the controller.
     /// </summary>
     public class ControllerAndMusicTests : HouseTest
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 20: the doll on the bed, started by leaving the finished jewel box.
+    /// The doll on the bed, started by leaving the finished jewel box.
     /// </summary>
     public class DollOnBedTests : PuzzleTest
     {

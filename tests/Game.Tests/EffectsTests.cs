@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 27: each scene effect does what it says.
+    /// Each scene effect does what it says.
     /// </summary>
     public class EffectsTests : GameTest
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 21: the final door's three locks, the hallway scare, the foyer and the end doll.
+    /// The final door's three locks, the hallway scare, the foyer and the end doll.
     /// </summary>
     public class FinalDoorTests : PuzzleTest
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 6, inspecting an object, and the selectables beside it.
+    /// Inspecting an object, and the selectables beside it.
     /// </summary>
     public class InspectionTests : HouseTest
     {

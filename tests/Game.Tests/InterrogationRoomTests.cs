@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs 1, 3 and 4: the boot scene, the start menu and the interrogations.
+    /// The boot scene, the start menu and the interrogations.
     /// </summary>
     public class InterrogationRoomTests : GameTest
     {

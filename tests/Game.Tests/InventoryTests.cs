@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 7, picking up an item, and job 8, the inventory wheel.
+    /// Picking up an item, and the inventory wheel.
     /// </summary>
     public class InventoryTests : HouseTest
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 9, the combo lock, and job 10, the clock hands.
+    /// The combo lock and the clock hands.
     /// </summary>
     public class LockPuzzleTests : PuzzleTest
     {

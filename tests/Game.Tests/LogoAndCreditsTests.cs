@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 2, the logo intro, job 22, the credits, and the screen fade they end with.
+    /// The logo intro, the credits and the screen fade they end with.
     /// </summary>
     public class LogoAndCreditsTests : GameTest
     {

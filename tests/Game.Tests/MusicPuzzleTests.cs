@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 12, the music slider, and job 13, the music box that holds it.
+    /// The music slider, and the music box that holds it.
     /// </summary>
     public class MusicPuzzleTests : PuzzleTest
     {

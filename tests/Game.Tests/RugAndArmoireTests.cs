@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 17, the rug and the mosaic, and job 18, the armoire door.
+    /// The rug and the mosaic, and the armoire door.
     /// </summary>
     public class RugAndArmoireTests : PuzzleTest
     {

@@ -9,7 +9,7 @@ namespace Game.Tests
     public class SavingTests : GameTest
     {
         /// <summary>
-        /// Job 23: every progress item PersistentData holds is written to the save file and read back
+        /// Every progress item PersistentData holds is written to the save file and read back
         /// by a new run.
         /// </summary>
         [Fact]

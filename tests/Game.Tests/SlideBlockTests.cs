@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 11: the jewel box's slide blocks, dragged with the cursor on a 3 by 2 board turned so
+    /// The jewel box's slide blocks, dragged with the cursor on a 3 by 2 board turned so
     /// that the board's rows run up the screen.
     /// </summary>
     public class SlideBlockTests : PuzzleTest

@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 24: the language file, localized labels, subtitles and fonts.
+    /// The language file, localized labels, subtitles and fonts.
     /// </summary>
     public class TextTests : GameTest
     {

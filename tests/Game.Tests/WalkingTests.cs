@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Job 5, walking between waypoints, and the player's pointing rules.
+    /// Walking between waypoints, and the player's pointing rules.
     /// </summary>
     public class WalkingTests : HouseTest
     {
