@@ -183,7 +183,7 @@ public class BathroomDoorHandle : MonoBehaviour, IPuzzle, ISelectable
 		}
 		else
 		{
-			GameObject newKey = GameObject.Instantiate(keyFab) as GameObject;
+			GameObject newKey = GameObject.Instantiate(keyFab);
 			newKey.transform.parent = _KeyHolePosition;
 			newKey.transform.localPosition = Vector3.zero;
 		}

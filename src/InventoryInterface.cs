@@ -36,7 +36,7 @@ public class InventoryInterface : MonoBehaviour
 
 			// Evenly spaced angles: 4 items sit at 0, 90, 180 and 270 degrees. Sin goes to x and
 			// cos to z, so item 0 sits at +z.
-			float normalizedValue = (float)i / (float)items.Count;
+			float normalizedValue = (float)i / items.Count;
 			float radians = normalizedValue * Mathf.PI * 2;
 
 			float yPos = Mathf.Sin(radians) * _InventoryWheelRadius;

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.VR;
 
@@ -114,14 +113,14 @@ public class Player : MonoBehaviour
         // Only x and z come from the waypoint; the player keeps its own height.
         this.transform.position = new Vector3(CurrentWaypoint.transform.position.x, this.transform.position.y, CurrentWaypoint.transform.position.z);
 
-        GameInstance.Instance.HandleMoveTo += new Action<Waypoint>(TryToMoveToLocation);
-        GameInstance.Instance.HandleMoveStart += new Action(HandleMoveStart);
-        GameInstance.Instance.HandleObjectBeingExamined += new Action<string>(HandleObjectBeingExamined);
-        GameInstance.Instance.HandleInteractorSelected += new Action<Material>(HandleInteractorSelected);
-        GameInstance.Instance.HandleInteractorUnSelected += new Action<Material>(HandleInteractorUnSelected);
-        GameInstance.Instance.HandleInteractorHighlighted += new Action<Material>(HandleInteratorHighlighted);
-        GameInstance.Instance.HandleInteractorUnHighlighted += new Action(HandleInteractorUnHighlighted);
-        GameInstance.Instance.HandleInventoryObjectBeingExamined += new Action<string>(HandleInventoryObjectBeingExamined);
+        GameInstance.Instance.HandleMoveTo += TryToMoveToLocation;
+        GameInstance.Instance.HandleMoveStart += HandleMoveStart;
+        GameInstance.Instance.HandleObjectBeingExamined += HandleObjectBeingExamined;
+        GameInstance.Instance.HandleInteractorSelected += HandleInteractorSelected;
+        GameInstance.Instance.HandleInteractorUnSelected += HandleInteractorUnSelected;
+        GameInstance.Instance.HandleInteractorHighlighted += HandleInteratorHighlighted;
+        GameInstance.Instance.HandleInteractorUnHighlighted += HandleInteractorUnHighlighted;
+        GameInstance.Instance.HandleInventoryObjectBeingExamined += HandleInventoryObjectBeingExamined;
         GameInstance.Instance.HandleInventoryObjectAdded += HandleInventoryObjectAdded;
 
         // Guarantees the flashlight item is in the inventory on every start.
@@ -477,7 +476,7 @@ public class Player : MonoBehaviour
         {
             CurrentWaypoint = _MoveToWaypoint;
             // Saved on every arrival, so a restart resumes at this waypoint.
-            PersistentData.Instance.LastWaypointName = ((UnityEngine.Object)CurrentWaypoint).name;
+            PersistentData.Instance.LastWaypointName = CurrentWaypoint.name;
 
             // Queued waypoints are chained without passing through Stationary.
             if (GameInstance.Instance.WayPointQueue.Count > 0)

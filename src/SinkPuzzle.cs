@@ -162,7 +162,7 @@ public class SinkPuzzle : MonoBehaviour, IPuzzle, ISelectable
 			return;
 		}
 		
-		_SinkHandle = (GameObject)Instantiate(goToSpawn);
+		_SinkHandle = Instantiate(goToSpawn);
 		
 		//attach to sink
 		_SinkHandle.transform.parent = _SinkHandlePosition;

@@ -36,7 +36,7 @@ public class SubtitleManager : MonoBehaviour
 			GameInstance.Instance.HandleSubtitleStartedShowing();
 		}
 	
-		GameObject subtitleText = (GameObject)Instantiate(_InspectionTextPrefab);
+		GameObject subtitleText = Instantiate(_InspectionTextPrefab);
 		
 		//Static Object Subtitle spawn position
 		if(inSpawnPos != null)
