@@ -194,7 +194,7 @@ public class BathroomScare : MonoBehaviour
 			timer+=Time.deltaTime;
 			// Shower volume falls linearly from 1 to 0 over time. After that the shower-off clip
 			// plays once and the background scene load starts.
-			_ShowerAudio.volume=(((1f-timer/time)));
+			_ShowerAudio.volume=1f-timer/time;
 			if(timer>time)
 			{
 				StartCoroutine(LoadHouseAsync());

@@ -60,9 +60,7 @@ public class ClockHand : SelectableInteractor
             
             foreach (Renderer item in _Renderers)
             {
-				Material test = item.material;
                 item.material = _SelectedMaterial;
-				Material test3 = item.material;
             }
 
             _IsSelected = true;

@@ -106,8 +106,7 @@ public class Flashlight : MonoBehaviour
 
     void Flicker()
     {
-        Color myColor;
-        myColor = fadetoBlack.color;
+        Color myColor = fadetoBlack.color;
         // Alternates between the two intensities. Any intensity other than maxIntensity goes to
         // maxIntensity.
         if (_Light.intensity == maxIntensity)

@@ -98,7 +98,7 @@ using UnityEngine;
             {
                 string l = lines[i];
 
-                if (l == string.Empty || l == string.Empty)
+                if (l == string.Empty)
                 {
                     continue;
                 }

@@ -47,8 +47,7 @@ public class MosiacPuzzlePiece : MonoBehaviour, ISelectable
     {
         if (_IsSelected)
         {
-            Vector3 v3 = GameInstance.Instance.CurrentPlayer.InteractionCursor.transform.position;
-            transform.position = new Vector3(v3.x, v3.y, v3.z);
+            transform.position = GameInstance.Instance.CurrentPlayer.InteractionCursor.transform.position;
         }
     }
 

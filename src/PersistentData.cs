@@ -97,8 +97,7 @@ public class PersistentData
 
         // The file text replaces the whole in-memory blob.
         string text = File.ReadAllText(filePath);
-        DataBlob dataBlob = JsonUtility.FromJson<DataBlob>(text);
-        _Data = dataBlob;
+        _Data = JsonUtility.FromJson<DataBlob>(text);
     }
 
     private void WriteFile()

@@ -262,8 +262,7 @@ public class Player : MonoBehaviour
             _PuzzleInteractor.SetActive(true);
             // Places the cursor along its local z axis at the player's distance from the object.
             // For example, an object 2.5 m away puts the cursor at z = 2.5.
-            Vector3 temp = GameInstance.Instance.CurrentPlayer.transform.position - GameInstance.Instance.CurrenlySelectedObject.InteractionCursorLocation;
-            float interactionCursorDistance = temp.magnitude;
+            float interactionCursorDistance = (GameInstance.Instance.CurrentPlayer.transform.position - GameInstance.Instance.CurrenlySelectedObject.InteractionCursorLocation).magnitude;
             _PuzzleInteractorCursor.transform.localPosition = new Vector3(_PuzzleInteractorCursor.transform.localPosition.x, _PuzzleInteractorCursor.transform.localPosition.y, interactionCursorDistance);
             _InspectionLight.gameObject.SetActive(true);
             RayGiver = _PuzzleInteractor.GetComponent(typeof(IRayGiver)) as IRayGiver;

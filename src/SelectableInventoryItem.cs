@@ -104,7 +104,7 @@ public class SelectableInventoryItem : MonoBehaviour, IFromSpawner, ISelectable 
 					Destroy(gameObject);
 
 					// The null check means the event is raised only when it has subscribers.
-					if ((GameInstance.Instance.HandleInventoryObjectAdded != null)) {
+					if (GameInstance.Instance.HandleInventoryObjectAdded != null) {
 				        GameInstance.Instance.HandleInventoryObjectAdded(_InInventoryPrefabName);
 					}
 
@@ -177,7 +177,7 @@ public class SelectableInventoryItem : MonoBehaviour, IFromSpawner, ISelectable 
                     // follow the player if they move afterwards.
                     _InspectionLocation = GameInstance.Instance.CurrentPlayer.InventoryItemInspectionPoint.position;
 
-                    if ((GameInstance.Instance.HandleInventoryObjectBeingExamined != null)) {
+                    if (GameInstance.Instance.HandleInventoryObjectBeingExamined != null) {
 				        GameInstance.Instance.HandleInventoryObjectBeingExamined(_InInventoryPrefabName);
 				    }
 

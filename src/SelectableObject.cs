@@ -227,7 +227,7 @@ public class SelectableObject : MonoBehaviour, ISelectable
                         _LocalRot += 90.0f;
                         if (_LocalRot > 360)
                         {
-                            _LocalRot = 90.0f;;
+                            _LocalRot = 90.0f;
                         }
                         StartCoroutine(RotateToFrom(new Vector3(-90, _LocalRot - 90, 0), new Vector3( -90, _LocalRot, 0 ), 0.66f));
                         break;
