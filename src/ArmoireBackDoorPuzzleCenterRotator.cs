@@ -144,17 +144,17 @@ public class ArmoireBackDoorPuzzleCenterRotator : ArmoireBackDoorPuzzleRotator
 
         // Steps are 90 degrees, one slot of a four-slot wheel.
         float rotMod = inIsClockwise ? 90 : -90;
-        float newZ = _LocalRot + rotMod;
+        float newX = _LocalRot + rotMod;
         // Wraps the angle: 270 + 90 gives 360 and is kept, and 0 - 90 gives 270.
-        if (newZ > 360)
+        if (newX > 360)
         {
-            newZ = rotMod;
+            newX = rotMod;
         }
-        else if (newZ < 0)
+        else if (newX < 0)
         {
-            newZ = 360 + newZ;
+            newX = 360 + newX;
         }
-        _LocalRot = newZ;
+        _LocalRot = newX;
 
         Quaternion toRot = Quaternion.Euler(_LocalRot, 0, 0);
 

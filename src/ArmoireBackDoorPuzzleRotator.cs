@@ -93,19 +93,19 @@ public class ArmoireBackDoorPuzzleRotator : MonoBehaviour, ISelectable
         Quaternion fromRot = Quaternion.Euler(_LocalRot, 0, 0);
 
         float rotMod = inIsClockwise ? 90 : -90;
-        float newZ = _LocalRot + rotMod;
+        float newX = _LocalRot + rotMod;
 
-        Debug.Log("OldRot X is " + _LocalRot + " NewRotX is " + newZ);
+        Debug.Log("OldRot X is " + _LocalRot + " NewRotX is " + newX);
 
-        if (newZ > 360)
+        if (newX > 360)
         {
-            newZ = rotMod;
+            newX = rotMod;
         }
-        else if (newZ < 0)
+        else if (newX < 0)
         {
-            newZ = 360 + newZ;
+            newX = 360 + newX;
         }
-        _LocalRot = newZ;
+        _LocalRot = newX;
 
         Debug.Log("NewNewZ is " + _LocalRot);
         Quaternion toRot = Quaternion.Euler(_LocalRot, 0, 0);

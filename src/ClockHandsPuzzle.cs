@@ -74,9 +74,9 @@ public class ClockHandsPuzzle : MonoBehaviour, IPuzzle
 	/// </summary>
 	void HandlePuzzleState()
 	{
-		PuzzleState completed = PersistentData.Instance.GetPuzzleState(this);
-		_CurrentState = completed;
-		if(completed == PuzzleState.Completed)
+		PuzzleState savedState = PersistentData.Instance.GetPuzzleState(this);
+		_CurrentState = savedState;
+		if(savedState == PuzzleState.Completed)
 		{
 			foreach (Collider item in _PostWinCollidersToDisable)
 			{

@@ -42,21 +42,21 @@ public class ComboLockPuzzleWheel : SelectableInteractor {
     private void CorrectRotation() {
         // Snaps the wheel to the nearest 36-degree step, giving ten positions; e.g. 50 degrees
         // rounds to 1.39, so it snaps to 36.
-        float _NewX = GetClosestValidDegree(transform.localRotation.eulerAngles.x);
+        float newX = GetClosestValidDegree(transform.localRotation.eulerAngles.x);
         // The click only plays when the snapped angle differs from the last one, so re-releasing
         // on the same step stays silent.
-        if(_NewX > _OldX || _NewX < _OldX ) {
+        if(newX > _OldX || newX < _OldX ) {
             _AudioSource.clip = _AudioClip;
             _AudioSource.Play();
         }
 
-        transform.localRotation = Quaternion.Euler(new Vector3(_NewX,
+        transform.localRotation = Quaternion.Euler(new Vector3(newX,
             transform.localRotation.eulerAngles.y,
             transform.localRotation.eulerAngles.z));
 
 
      
-        _OldX = _NewX;
+        _OldX = newX;
 
 
 

@@ -151,9 +151,9 @@ public class CreditsManager : MonoBehaviour {
     }
 
     void LoadCredits() {
-        TextAsset jsonText = Resources.Load("Credits") as TextAsset;
+        TextAsset creditsText = Resources.Load("Credits") as TextAsset;
         // Splits on any line break; a "\r\n" pair is tried first, so it counts as one break.
-        _Credits = System.Text.RegularExpressions.Regex.Split(jsonText.text, "\r\n|\n|\r");
+        _Credits = System.Text.RegularExpressions.Regex.Split(creditsText.text, "\r\n|\n|\r");
     }
 
     void NextCredit() {

@@ -36,8 +36,8 @@ using UnityEngine;
         void LoadLocalization()
         {
             _Strings.Clear();
-            SystemLanguage currentSystemVersion = Application.systemLanguage;
-            switch (currentSystemVersion)
+            SystemLanguage currentSystemLanguage = Application.systemLanguage;
+            switch (currentSystemLanguage)
             {
                 case SystemLanguage.English:
                     _LoadedFileName = "English";

@@ -193,10 +193,10 @@ public class PersistentData
     {
         for (int i = 0; i < _Data.Puzzles.Count; i++)
         {
-            SerializablePuzzle temp = JsonUtility.FromJson<SerializablePuzzle>(_Data.Puzzles[i]);
-            if (temp.Name == inPuzzle.GetName())
+            SerializablePuzzle savedPuzzle = JsonUtility.FromJson<SerializablePuzzle>(_Data.Puzzles[i]);
+            if (savedPuzzle.Name == inPuzzle.GetName())
             {
-                return temp.PuzzleState;
+                return savedPuzzle.PuzzleState;
             }
         }
 
@@ -212,8 +212,8 @@ public class PersistentData
 
         for (int i = 0; i < _Data.Puzzles.Count; i++)
         {
-            SerializablePuzzle temp = JsonUtility.FromJson<SerializablePuzzle>(_Data.Puzzles[i]);
-            if (temp.Name == inPuzzle.GetName())
+            SerializablePuzzle savedPuzzle = JsonUtility.FromJson<SerializablePuzzle>(_Data.Puzzles[i]);
+            if (savedPuzzle.Name == inPuzzle.GetName())
             {
                 newPuzzle = false;
                 _Data.Puzzles[i] = JsonUtility.ToJson(new SerializablePuzzle(inPuzzle));
