@@ -19,10 +19,7 @@ public class SubtitleManager : MonoBehaviour
 		{
 			if(inShouldForceOverride)
 			{
-				// Cancels the pending StartFadeout so it cannot hide the new subtitle.
-				CancelInvoke();
-				StopCoroutine("FadeInSubtitle");
-				
+				// Also cancels the pending StartFadeout so it cannot hide the new subtitle.
 				ImmediateFadeOut();
 			}
 			else
@@ -78,10 +75,8 @@ public class SubtitleManager : MonoBehaviour
 		{
 			if(inShouldForceOverride)
 			{
-				CancelInvoke();
 				//had to make it this way or else it overrides the subtitle that comes back and breaks things
 				FadeOutSubtitle();
-				StopCoroutine("FadeInSubtitle");
 				// This destroys only the TextMeshPro component, not its GameObject;
 				// FadeOutSubtitle has already set _SubtitleText to null.
 				Destroy(_SubtitleText);
